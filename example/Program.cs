@@ -1,0 +1,129 @@
+// Example host: does the host's part for the REU615 object type and no more. It starts the
+// stand-in kernel, loads Tiger.dll from the staged ConnPack layout, opens a project with one IED
+// and shows the navigator. Arguments: [product family] [debug mode] [frame version].
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using DRAVEVIO.PCM.Data.EnumTypes;
+using DRAVEVIO.PCM.PCMInterfaces;
+using DRAVEVIO.PCM.PCMInterfaces.Host;
+using DRAVEVIO.PCM.Utility.Logging;
+
+namespace ExampleHost
+{
+	public static class Program
+	{
+		[STAThread]
+		public static void Main(string[] args)
+		{
+			string root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../build"));
+			string tiger = Path.Combine(Directory.GetDirectories(root).Single(), "PCMFrame", "bin", "Tiger.dll");
+			var kernel = new Kernel(Path.Combine(Path.GetTempPath(), "TigerExample-" + Guid.NewGuid().ToString("N")),
+				args.Length > 0 ? args[0] : "PCM600", args.Length > 1 && bool.Parse(args[1]), new Version(args.Length > 2 ? args[2] : "5.0"));
+			var objectType = kernel.LoadObjectType(tiger, "DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectType.TigerObject");
+
+			var structure = kernel.Navigator.GetStructure(DataStructureType.SUBSTATION);
+			var substation = structure.CreateObject(structure.GetRoot(), "Substation");
+			var bay = structure.CreateObject(structure.CreateObject(substation, "Voltage Level"), "Bay");
+			var ied = structure.CreateObject(bay, "REU615", new Guid("5a1e0000-0000-4000-8000-000000000615"), "REU615_1");
+			ied.Dso.SetPropertyValue("OrderCode", "HBUBAEAEANC1BNN1XH");
+			((HostProjectDataServer)kernel.ProjectDataServer).Open("Example");
+
+			Application.EnableVisualStyles();
+			using (var form = new NavigatorForm(kernel, objectType))
+				Application.Run(form);
+			((HostProjectDataServer)kernel.ProjectDataServer).Close();
+			((IDisposable)objectType).Dispose();
+		}
+	}
+
+	public class NavigatorForm : Form
+	{
+		private readonly Kernel _kernel;
+		private readonly IPCMObjectType _objectType;
+		private readonly TreeView _tree = new TreeView { Dock = DockStyle.Left, Width = 260, HideSelection = false };
+		private readonly PropertyGrid _properties = new PropertyGrid { Dock = DockStyle.Fill };
+		private readonly ListBox _log = new ListBox { Dock = DockStyle.Bottom, Height = 120 };
+
+		public NavigatorForm(Kernel kernel, IPCMObjectType objectType)
+		{
+			_kernel = kernel;
+			_objectType = objectType;
+			Text = "Navigator - " + kernel.ProductFamilyCode;
+			Width = 900;
+			Height = 600;
+			Controls.Add(_properties);
+			Controls.Add(_tree);
+			Controls.Add(_log);
+			_log.Items.AddRange(PCMToolMessage.Log.Cast<object>().ToArray());
+			PCMToolMessage.Logged += line => BeginInvoke(new Action(() => _log.Items.Add(line)));
+			_tree.AfterSelect += (s, e) => Select((IPCMNavigatorStructureObject)e.Node.Tag);
+			_tree.NodeMouseClick += (s, e) =>
+			{
+				if (e.Button != MouseButtons.Right) return;
+				_tree.SelectedNode = e.Node;
+				ContextMenu((IPCMNavigatorStructureObject)e.Node.Tag).Show(_tree, e.Location);
+			};
+			Fill();
+		}
+
+		private void Fill()
+		{
+			_tree.Nodes.Clear();
+			foreach (var type in new[] { DataStructureType.SUBSTATION, DataStructureType.STATION })
+				_tree.Nodes.Add(Node(_kernel.Navigator.GetStructure(type).GetRoot()));
+			_tree.ExpandAll();
+		}
+
+		private static TreeNode Node(IPCMNavigatorStructureObject nso)
+		{
+			return new TreeNode(nso.Caption, nso.GetAllNodesOnObject().Select(Node).ToArray()) { Tag = nso };
+		}
+
+		private void Select(IPCMNavigatorStructureObject nso)
+		{
+			var structure = _kernel.Navigator.GetStructure(_tree.SelectedNode.FullPath.StartsWith("Station") ? DataStructureType.STATION : DataStructureType.SUBSTATION);
+			_kernel.Navigator.ActiveStructure = structure;
+			structure.SelectedObject = nso;
+			if (nso.PCMObjectType != null)
+			{
+				((IPropertyDescriptorBroker)nso.PCMObjectType).InitializePropertyAttributes(nso.Dso, nso.PCMObjectType);
+				_properties.SelectedObject = ((IPCMObjectType_v2)nso.PCMObjectType).GetProperties(nso);
+			}
+			else
+			{
+				_properties.SelectedObject = null;
+			}
+		}
+
+		private ContextMenuStrip ContextMenu(IPCMNavigatorStructureObject nso)
+		{
+			var menu = new ContextMenuStrip();
+			if (nso.PCMObjectType != null)
+			{
+				foreach (var verb in nso.PCMObjectType.GetVerbs(nso).Where(v => v.Visible))
+				{
+					var clicked = verb;
+					menu.Items.Add(verb.Caption, null, (s, e) => { clicked.PerformClick(nso); Fill(); });
+				}
+				var tools = new ToolStripMenuItem("Tools");
+				foreach (string tool in nso.PCMObjectType.ObjectTools ?? new string[0]) tools.DropDownItems.Add(tool);
+				menu.Items.Add(tools);
+				var documents = new ToolStripMenuItem("Documents");
+				foreach (var document in ((IPCMDocumentViewer)nso.PCMObjectType).GetDocumentVerbs(nso))
+					documents.DropDownItems.Add(document.Caption + " (" + document.Path + ")");
+				menu.Items.Add(documents);
+			}
+			if (nso.Dso.DataStructureObjectType == DataStructureObjectType.BAY)
+				menu.Items.Add("New " + _objectType.Name, null, (s, e) =>
+				{
+					_kernel.Navigator.ActiveStructure.CreateObject(nso, _objectType.Name, Guid.NewGuid(), _objectType.Name + "_" + (nso.GetAllNodesOnObject().Length + 1));
+					Fill();
+				});
+			if (nso.GetParent() != null)
+				menu.Items.Add("Delete", null, (s, e) => { _kernel.Navigator.ActiveStructure.DeleteObject(nso); Fill(); });
+			return menu;
+		}
+	}
+}

@@ -1,0 +1,198 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Xml.Linq;
+using DRAVEVIO.PCM.Data.EnumTypes;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils.Extensions;
+using DRAVEVIO.PCM.PCMInterfaces;
+using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
+using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
+using DRAVEVIO.PCM.PCMInterfaces.Tools.Localizer;
+
+namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
+{
+    /// <summary>
+    /// Versions, files and plant structure helpers of the REU615 IEDs.
+    /// </summary>
+    public partial class ConPackUtilities
+    {
+        internal static readonly XNamespace Common = "commonSA.dravevio.com";
+        private const string ConfTable = "TIGER_CONF";
+
+        public static OrderNumber OrderNumber { get; set; }
+
+        #region Versions
+
+        /// <summary>
+        /// The version named by the last character of the IED's order code, or null without one.
+        /// </summary>
+        public static OrderCodeVersionInfo GetOrderCodeVersionInfo(IPCMNavigatorStructureObject nso)
+        {
+            var iedNso = GetIed(nso);
+            if (iedNso == null || !iedNso.Dso.HasProperty("OrderCode")) return null;
+            string orderCode = iedNso.Dso.GetPropertyValue("OrderCode") as string;
+            if (string.IsNullOrEmpty(orderCode)) return null;
+            return GetOrderCodeVersionInfo(iedNso, orderCode.Substring(orderCode.Length - 1));
+        }
+
+        public static OrderCodeVersionInfo GetOrderCodeVersionInfo(IPCMNavigatorStructureObject nso, string code)
+        {
+            return GetAllOrderCodeVersionsInfo(nso).FirstOrDefault(v => v.Code.EndsWith(code, StringComparison.OrdinalIgnoreCase));
+        }
+
+        public static List<OrderCodeVersionInfo> GetAllOrderCodeVersionsInfo(IPCMNavigatorStructureObject nso)
+        {
+            return OrderNumber.LoadTable(nso).Root.Elements("Version")
+                .Select(v => new OrderCodeVersionInfo((string)v.Attribute("code"), (string)v.Attribute("iedVersion"), (string)v.Attribute("connPackVersion")))
+                .ToList();
+        }
+
+        public static string GetOrderCodeVersion(IPCMNavigatorStructureObject nso)
+        {
+            var info = GetOrderCodeVersionInfo(nso);
+            return info != null ? info.Code : string.Empty;
+        }
+
+        public static string GetExternalIedVersion(IPCMNavigatorStructureObject nso)
+        {
+            return GetIed(nso).Dso.GetPropertyValue("IEDVersion").ToString();
+        }
+
+        #endregion
+
+        #region Files
+
+        public static string GetDescriptionFileDirectory(IPCMNavigatorStructureObject nso)
+        {
+            return Path.Combine(nso.Kernel.GetConnPackInfo(nso.PCMObjectType).Path, "Application Designs");
+        }
+
+        /// <summary>
+        /// The IED's application design, written again from the ConnPack's design of its version
+        /// where it is missing.
+        /// </summary>
+        public static string GetADFilePath(IPCMNavigatorStructureObject nso)
+        {
+            var iedNso = GetIed(nso);
+            var info = GetOrderCodeVersionInfo(iedNso);
+            string version = info != null ? info.ConPack_Version : ObjectType.ProductPropertyDescriptorLoader.DefaultConnPackVersion();
+            object path = null;
+            if (!iedNso.TryGetPropertyValue("ADFilePath", ConfTable, ref path) || string.IsNullOrEmpty(path as string))
+            {
+                path = Path.Combine(Path.Combine(Path.Combine(iedNso.Kernel.PCMDataLocation, "FIConPackImportedCID"), "REU615"),
+                    Path.Combine(Path.Combine("Application Designs", version), iedNso.GuidValue + "_AD.xml"));
+                SetADFilePath(iedNso, (string)path);
+            }
+            if (!File.Exists((string)path))
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName((string)path));
+                File.Copy(Path.Combine(Path.Combine(GetDescriptionFileDirectory(iedNso), version), "ApplicationDesign.xml"), (string)path);
+            }
+            return (string)path;
+        }
+
+        public static void SetADFilePath(IPCMNavigatorStructureObject nso, string path)
+        {
+            GetIed(nso).SetPropertyValue("ADFilePath", ConfTable, typeof(string), path);
+        }
+
+        public static string GetDeviceFilePath(IPCMNavigatorStructureObject nso)
+        {
+            object path = null;
+            GetIed(nso).TryGetPropertyValue("DeviceFilePath", ConfTable, ref path);
+            return path as string;
+        }
+
+        public static void SetDeviceFilePath(IPCMNavigatorStructureObject nso, string path)
+        {
+            GetIed(nso).SetPropertyValue("DeviceFilePath", ConfTable, typeof(string), path);
+        }
+
+        public static bool GZipDecompress(string path, out string decompressedPath)
+        {
+            decompressedPath = Path.Combine(Path.GetDirectoryName(path), Path.GetFileNameWithoutExtension(path));
+            try
+            {
+                using (var input = new GZipStream(File.OpenRead(path), CompressionMode.Decompress))
+                using (var output = File.Create(decompressedPath))
+                {
+                    input.CopyTo(output);
+                }
+                return true;
+            }
+            catch (InvalidDataException)
+            {
+                File.Delete(decompressedPath);
+                decompressedPath = null;
+                return false;
+            }
+        }
+
+        #endregion
+
+        #region Language
+
+        public static string GetLanguage(IPCMNavigatorStructureObject nso)
+        {
+            var culture = GetCulture(nso);
+            return culture != null ? Map_to_InternalLanguageName(culture.Culture) : "EN";
+        }
+
+        public static string GetStandard(IPCMNavigatorStructureObject nso)
+        {
+            var culture = GetCulture(nso);
+            return culture != null && culture.Terminology.HasValue ? culture.Terminology.Value.ToString() : "IEC";
+        }
+
+        private static PCMCultureInfo GetCulture(IPCMNavigatorStructureObject nso)
+        {
+            var localizer = nso.Kernel.GetToolDescriptorInstance("Localizer") as IIEDConfigurationLocalization;
+            return localizer != null ? localizer.GetCurrentIEDConfigurationCulture(GetIed(nso)) : null;
+        }
+
+        /// <summary>
+        /// Language folders are named by the upper case two-letter language, e.g. "EN".
+        /// </summary>
+        public static string Map_to_InternalLanguageName(CultureInfo culture)
+        {
+            return culture.TwoLetterISOLanguageName.ToUpperInvariant();
+        }
+
+        public static string Map_to_CultureInfoName(string folderName)
+        {
+            return folderName.ToLowerInvariant();
+        }
+
+        #endregion
+
+        #region Plant structure
+
+        private static IPCMNavigatorStructureObject GetIed(IPCMNavigatorStructureObject nso)
+        {
+            return nso == null || nso.Dso.DataStructureObjectType == DataStructureObjectType.IED ? nso : GetParentNso(nso, DataStructureObjectType.IED);
+        }
+
+        public static IPCMNavigatorStructureObject GetParentNso(IPCMNavigatorStructureObject nso, DataStructureObjectType type)
+        {
+            var parent = nso.GetParent();
+            while (parent != null && parent.Dso.DataStructureObjectType != type)
+                parent = parent.GetParent();
+            return parent;
+        }
+
+        public static List<IPCMNavigatorStructureObject> GetChildNsos(IPCMNavigatorStructureObject rootNso, DataStructureObjectType type)
+        {
+            return rootNso.Descendants().Where(nso => nso.Dso.DataStructureObjectType == type).ToList();
+        }
+
+        public static void SetCRWOngoing(IPCMNavigatorStructureObject nso, bool ongoing)
+        {
+            GetIed(nso).SetPropertyValue("CRWOngoing", ConfTable, typeof(bool), ongoing);
+        }
+
+        #endregion
+    }
+}

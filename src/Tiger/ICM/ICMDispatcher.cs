@@ -1,0 +1,6 @@
+using DRAVEVIO.PCM.Tools.ICMInterfaces;
+
+namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ICM
+{
+    public class ICMDispatcher : IIEDConfigurationMigration { }
+}

@@ -1,0 +1,13 @@
+using DRAVEVIO.PCM.PCMInterfaces;
+using DRAVEVIO.PCM.Tools.IEDCompareInterfaces;
+using DRAVEVIO.PCM.Tools.IIEDSummary;
+
+namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ICT
+{
+    public class PCMIEDCompareDispatcher : NsoDispatcher, IPCMIEDCompareDispatcher
+    {
+        public PCMIEDCompareDispatcher(IPCMNavigatorStructureObject nso) : base(nso) { }
+    }
+
+    public class IEDSummaryDispatcher : IPCMIEDSummaryDispatcher { }
+}

@@ -1,0 +1,6 @@
+using DRAVEVIO.PCM.PCMInterfaces.Tools.MonitoringInterfaces;
+
+namespace DRAVEVIO.FI.SignalMonitoringDispatcher
+{
+    public class SignalMonitoringDispatcherTiger : IPCMSignalMonitoringDispatcher { }
+}

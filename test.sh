@@ -8,5 +8,8 @@ fi
 dotnet build tests/Tiger.Tests/Tiger.Tests.csproj -nologo -v q
 dotnet build example/ExampleHost.csproj -nologo -v q
 export MONO_IOMAP=all
+status=0
 xvfb-run -a mono ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe \
-  tests/Tiger.Tests/bin/Debug/Tiger.Tests.dll -noshadow "$@"
+  tests/Tiger.Tests/bin/Debug/Tiger.Tests.dll -noshadow -xml tests/Tiger.Tests/bin/results.xml "$@" || status=$?
+sed -n 's/.*<assembly [^>]* passed="\([0-9]*\)" failed="\([0-9]*\)".*/\1 passed, \2 failed/p' tests/Tiger.Tests/bin/results.xml
+exit $status

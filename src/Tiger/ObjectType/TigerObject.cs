@@ -305,10 +305,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectType
             }
 
             #region Configuration wizard verb
-            // The wizard verb comes first, except in a PCM frame product without debug mode, where
-            // it is hidden. In a PCM frame with debug mode it is added later, after "Add Type
-            // Data", instead of here.
-            if (!(pcmFrameSelected && !debugMode))
+            // The wizard verb comes first, except in a PCM frame product, where it is hidden
+            // without debug mode. In a PCM frame with debug mode it is added later, after "Add
+            // Type Data", instead of here.
+            if (!pcmFrameSelected)
             {
 
                 PCMVerb showObj = new PCMVerb(ResourceMngr.GetString("wizardname"));

@@ -63,7 +63,7 @@ namespace ExampleHost
 			{
 				if (e.Button != MouseButtons.Right) return;
 				_tree.SelectedNode = e.Node;
-				ContextMenu((IPCMNavigatorStructureObject)e.Node.Tag).Show(_tree, e.Location);
+				VerbMenu((IPCMNavigatorStructureObject)e.Node.Tag).Show(_tree, e.Location);
 			};
 			Fill();
 		}
@@ -97,7 +97,7 @@ namespace ExampleHost
 			}
 		}
 
-		private ContextMenuStrip ContextMenu(IPCMNavigatorStructureObject nso)
+		private ContextMenuStrip VerbMenu(IPCMNavigatorStructureObject nso)
 		{
 			var menu = new ContextMenuStrip();
 			if (nso.PCMObjectType != null)

@@ -76,22 +76,19 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
     }
 
     /// <summary>
-    /// Modal progress of a worker; UpdateProgress and Close may be called from the worker thread.
+    /// Modal progress of a worker; UpdateProgress and Close may be called from the worker thread,
+    /// a Close before the dialog is shown closes it as soon as it is.
     /// </summary>
     public class ProgressBarDialog : Form
     {
         private readonly ProgressBar _progressBar = new ProgressBar { Dock = DockStyle.Fill };
+        private volatile bool _closeRequested;
 
         public ProgressBarDialog()
         {
             Text = "Progress";
             Height = 80;
             Controls.Add(_progressBar);
-        }
-
-        public int Progress
-        {
-            get { return _progressBar.Value; }
         }
 
         public void UpdateProgress(int percent)
@@ -104,11 +101,18 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
 
         public new void Close()
         {
-            if (IsDisposed) return;
-            if (IsHandleCreated && InvokeRequired)
+            _closeRequested = true;
+            if (IsDisposed || !IsHandleCreated) return;
+            if (InvokeRequired)
                 BeginInvoke(new Action(base.Close));
             else
                 base.Close();
+        }
+
+        protected override void OnShown(EventArgs e)
+        {
+            base.OnShown(e);
+            if (_closeRequested) base.Close();
         }
     }
 }

@@ -28,7 +28,7 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS
 namespace DRAVEVIO.PCM.PCMInterfaces.Connectivity
 {
 	public interface ISCLDispatcher { }
-	public interface ISCLTypeData { }
+	public interface ISCLTypeData { string GetTypeDataFile(); }
 	public interface ISCLCapabilityTypeData { }
 	public interface ISCLDispatcherBroker { ISCLDispatcher GetDispatcher(); }
 	public interface ISCLTypeDataBroker { ISCLTypeData GetSCLTypeData(IPCMNavigatorStructureObject nso); }

@@ -2243,7 +2243,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectType
             if (ad_type_data_documents[xmlDocGuid] != null)
             {
                 // BaseURI is a URI string, so it is split on '/', while the AD path below is a
-                // file path split on '\\'.
+                // file path split on '\\' and the platform's directory separator.
                 string loadedAppdesign_folderProduct_Revision = ad_type_data_documents[xmlDocGuid].BaseURI;
                 string[] folderlocator;
                 string loadedAppdesign;
@@ -2265,7 +2265,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectType
                     loadedAppdesign = folderlocator[folderlocator.Length - 2].ToUpperInvariant().Trim() + "_" +
                                       folderlocator[folderlocator.Length - 1].ToUpperInvariant().Trim();
 
-                pathseparator = new char[] {'\\'};
+                pathseparator = new char[] {'\\', Path.DirectorySeparatorChar};
                 folderlocator = appdesignXmlPath.Split(pathseparator);
                 if (folderlocator.Length > 1)
                     loadattempt_appdesign = folderlocator[folderlocator.Length - 2].ToUpperInvariant().Trim()

@@ -27,12 +27,6 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
             AcceptButton = ok;
         }
 
-        public string IEDName
-        {
-            get { return _name.Text; }
-            set { _name.Text = value; }
-        }
-
         /// <summary>
         /// False when the object has no technical key to edit; offline only edits the project.
         /// </summary>

@@ -1,0 +1,126 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Windows.Forms;
+using DRAVEVIO.PCM.Data.EnumTypes;
+using DRAVEVIO.PCM.PCMInterfaces;
+using DRAVEVIO.PCM.PCMInterfaces.Host;
+using Xunit;
+
+namespace Tiger.Tests
+{
+    public class WindowTests
+    {
+        /// <summary>Runs the message loop until the condition holds, at most ten seconds.</summary>
+        private static void Pump(Func<bool> done)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!done() && watch.Elapsed < TimeSpan.FromSeconds(10)) Application.DoEvents();
+            Assert.True(done());
+        }
+
+        private static bool InSubstation(TestHost host, IPCMNavigatorStructureObject ied)
+        {
+            return host.Substation.GetObject(ied.GuidValue) != null;
+        }
+
+        private static int Open(string formType)
+        {
+            return Application.OpenForms.Cast<Form>().Count(f => f.GetType().Name == formType);
+        }
+
+        [Fact]
+        public void WizardFinishedWithExampleDeletesTheIed()
+        {
+            using (var host = new TestHost(debugMode: true))
+            {
+                string frameFor = null;
+                using (new DialogDriver(form =>
+                {
+                    frameFor = form.Text;
+                    var confType = form.Controls.Find("ConfType", true).OfType<ComboBox>().Single();
+                    confType.SelectedItem = "Example";
+                    ((DRAVEVIO.PCM.PCMConfigurationWizard.PCMConfigurationWizard)form).FinishButton.PerformClick();
+                    return null;
+                }))
+                {
+                    host.Verb("Configuration Wizard...").PerformClick(host.Ied);
+                    Pump(() => !InSubstation(host, host.Ied));
+                }
+                Assert.Equal("IED1", frameFor);
+            }
+        }
+
+        [Fact]
+        public void ANewIedOpensTheWizardAndClosingItWithoutFinishDeletesTheIed()
+        {
+            using (var host = new TestHost())
+            {
+                ((UserManagement)host.Kernel.GetToolDescriptorInstance("UMS")).ShowWizards = true;
+                int shown = 0;
+                using (new DialogDriver(form => { shown++; return DialogResult.Cancel; }))
+                {
+                    var ied = host.Substation.CreateObject(host.Bay, "REU615", Guid.NewGuid(), "IED2");
+                    Pump(() => !InSubstation(host, ied));
+                }
+                Assert.Equal(1, shown);
+                Assert.True(InSubstation(host, host.Ied));
+            }
+        }
+
+        [Fact]
+        public void TheIedNameSetterAsksAgainForAnInvalidNameAndStoresAValidOne()
+        {
+            using (var host = new TestHost())
+            {
+                var names = new[] { "", "Feeder_1" };
+                int asked = 0;
+                using (new DialogDriver(form =>
+                {
+                    if (form.GetType().Name != "IEDNameSetter") return DialogResult.OK;
+                    form.Controls.OfType<TextBox>().Single().Text = names[asked++];
+                    ((Button)form.AcceptButton).PerformClick();
+                    return null;
+                }))
+                    host.Verb("Set IED Name...").PerformClick(host.Ied);
+                Assert.Equal(2, asked);
+                Assert.Equal("Feeder_1", host.Ied.Dso.GetPropertyValue("SCLTechnicalKey"));
+            }
+        }
+
+        [Fact]
+        public void TheUpdateToolMovesTheIedToTheNewestVersion()
+        {
+            using (var host = new TestHost(orderCode: "HBUBAEAEANC1BNN1XC"))
+            {
+                using (new DialogDriver(form => DialogResult.OK))
+                    host.Verb("Update IED...").PerformClick(host.Ied);
+                Assert.Equal(TestHost.OrderCode61, host.Ied.Dso.GetPropertyValue("OrderCode"));
+                Assert.Equal("6.1", host.Ied.Dso.GetPropertyValue("IEDVersion"));
+                Assert.Contains("Load Profile Records...", host.Tiger.GetVerbs(host.Ied).Select(v => v.Caption));
+            }
+        }
+
+        [Fact]
+        public void FaultAndLoadProfileVerbsKeepOneWindowUntilTheProjectCloses()
+        {
+            using (var host = new TestHost())
+            {
+                var project = (HostProjectDataServer)host.Kernel.ProjectDataServer;
+                project.Open("Project");
+                foreach (string verb in new[] { "Fault Records...", "Fault Records...", "Load Profile Records...", "Load Profile Records..." })
+                    host.Verb(verb).PerformClick(host.Ied);
+                Application.DoEvents();
+                Assert.Equal(1, Open("faultForm1"));
+                Assert.Equal(1, Open("LPRMain"));
+
+                project.Close();
+                Application.DoEvents();
+                Assert.Equal(0, Open("faultForm1") + Open("LPRMain"));
+                host.Verb("Fault Records...").PerformClick(host.Ied);
+                Assert.Equal(1, Open("faultForm1"));
+                Application.OpenForms.Cast<Form>().Single(f => f.GetType().Name == "faultForm1").Close();
+            }
+        }
+    }
+}

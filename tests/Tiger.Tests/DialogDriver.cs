@@ -29,6 +29,14 @@ namespace Tiger.Tests
             _timer.Start();
         }
 
+        /// <summary>Types the path into an open or save file dialog and accepts it.</summary>
+        public static DialogResult? ChooseFile(Form dialog, string path)
+        {
+            dialog.Controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+            ((Button)dialog.AcceptButton).PerformClick();
+            return null;
+        }
+
         public void Dispose()
         {
             _timer.Dispose();

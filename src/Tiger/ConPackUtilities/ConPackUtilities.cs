@@ -123,7 +123,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
                 }
                 return true;
             }
-            catch (InvalidDataException)
+            catch (Exception)
             {
                 File.Delete(decompressedPath);
                 decompressedPath = null;

@@ -174,7 +174,11 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer
 	}
 
 	public interface IPCMParameterDispatcherBrokerWithIedNso { IPCMParameterDispatcher GetParameterDispatcher(IPCMNavigatorStructureObject nso); }
-	public interface IPCMParameterTypeDataBroker { IParameterTypeData[] GetParameters(IPCMNavigatorStructureObject nso); }
+	public interface IPCMParameterTypeDataBroker
+	{
+		IParameterTypeData[] GetParameters(IPCMNavigatorStructureObject nso);
+		bool IsIPAddress(string nativeName, bool isSclEdition2);
+	}
 	public interface IPCMParameterTypeDataInterfaceVersionBroker { ParameterTypeDataInterfaceVersion GetSelectedInterfaceVersion(IPCMNavigatorStructureObject nso); }
 	public interface IPCMParameterDispatcherInterfaceVersionBroker { IPCMParameterDispatcherInterfaceVersion GetSelectedIPCMParameterDispatcherInterfaceVersion(); }
 	public interface IPCMSettingGroupTypeDataBroker { IPCMSettingGroupTypeData GetSettingGroupTypeData(); }

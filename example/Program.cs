@@ -2,11 +2,15 @@
 // stand-in kernel, loads Tiger.dll from the staged ConnPack layout, opens a project with one IED
 // and shows the navigator. Arguments: [product family] [debug mode] [frame version].
 using System;
+using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.PCMInterfaces;
+using DRAVEVIO.PCM.PCMInterfaces.Communication;
+using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
 using DRAVEVIO.PCM.PCMInterfaces.Host;
 using DRAVEVIO.PCM.Utility.Logging;
 
@@ -28,6 +32,8 @@ namespace ExampleHost
 			var bay = structure.CreateObject(structure.CreateObject(substation, "Voltage Level"), "Bay");
 			var ied = structure.CreateObject(bay, "REU615", new Guid("5a1e0000-0000-4000-8000-000000000615"), "REU615_1");
 			ied.Dso.SetPropertyValue("OrderCode", "HBUBAEAEANC1BNN1XH");
+			// Engineered with ConnPack 5.1.2, whose 6.1 design has the fault that the fix verb repairs.
+			ied.Dso.SetPropertyValue("ConPackBuild", "5.1.2");
 			((HostProjectDataServer)kernel.ProjectDataServer).Open("Example");
 
 			Application.EnableVisualStyles();
@@ -89,7 +95,16 @@ namespace ExampleHost
 			if (nso.PCMObjectType != null)
 			{
 				((IPropertyDescriptorBroker)nso.PCMObjectType).InitializePropertyAttributes(nso.Dso, nso.PCMObjectType);
-				_properties.SelectedObject = ((IPCMObjectType_v2)nso.PCMObjectType).GetProperties(nso);
+				var handler = ((IPCMObjectType_v2)nso.PCMObjectType).GetProperties(nso);
+				_properties.SelectedObject = new PropertyView(TypeDescriptor.GetProperties(handler).Cast<PropertyDescriptor>()
+					.Where(pd => nso.Dso.HasProperty(pd.Name))
+					.Select(pd => new PropertyView.Row(pd.Name, pd.Category, pd.IsReadOnly, () => nso.Dso.GetPropertyValue(pd.Name), v => nso.Dso.SetPropertyValue(pd.Name, v))));
+			}
+			else if (nso.Dso.DataStructureObjectType == DataStructureObjectType.FUNCTION)
+			{
+				var pads = (IParameterDataServer)_kernel.GetServiceTool("ParameterDataServer");
+				_properties.SelectedObject = new PropertyView(pads.GetParameters(nso)
+					.Select(p => new PropertyView.Row(p.TypeData.NativeName, "Parameters", false, p.GetValue, p.SetValue)));
 			}
 			else
 			{
@@ -110,6 +125,15 @@ namespace ExampleHost
 				var tools = new ToolStripMenuItem("Tools");
 				foreach (string tool in nso.PCMObjectType.ObjectTools ?? new string[0]) tools.DropDownItems.Add(tool);
 				menu.Items.Add(tools);
+				var ports = new ToolStripMenuItem("Ports");
+				foreach (var port in ((IPCMParameterForCommunicationBroker)nso.PCMObjectType).SupportedProtocols.SelectMany(p => p.Ports))
+					ports.DropDownItems.Add(port.Name + ": " + port.AddressParameterName);
+				menu.Items.Add(ports);
+				menu.Items.Add("Resync from ACT", null, (s, e) =>
+				{
+					((ConfigurationDataServer)_kernel.GetServiceTool("ConfigurationDataServer")).Resync(new HostTool("ACTMain"), nso.GuidValue);
+					Fill();
+				});
 				var documents = new ToolStripMenuItem("Documents");
 				foreach (var document in ((IPCMDocumentViewer)nso.PCMObjectType).GetDocumentVerbs(nso))
 					documents.DropDownItems.Add(document.Caption + " (" + document.Path + ")");
@@ -124,6 +148,42 @@ namespace ExampleHost
 			if (nso.GetParent() != null)
 				menu.Items.Add("Delete", null, (s, e) => { _kernel.Navigator.ActiveStructure.DeleteObject(nso); Fill(); });
 			return menu;
+		}
+	}
+
+	/// <summary>The properties pad: rows whose values are read from and written to the host's data.</summary>
+	public class PropertyView : CustomTypeDescriptor
+	{
+		private readonly PropertyDescriptorCollection _rows;
+
+		public PropertyView(IEnumerable<Row> rows) { _rows = new PropertyDescriptorCollection(rows.ToArray()); }
+
+		public override PropertyDescriptorCollection GetProperties() { return _rows; }
+		public override PropertyDescriptorCollection GetProperties(Attribute[] attributes) { return _rows; }
+		public override object GetPropertyOwner(PropertyDescriptor pd) { return this; }
+
+		public class Row : PropertyDescriptor
+		{
+			private readonly bool _readOnly;
+			private readonly Func<object> _get;
+			private readonly Action<object> _set;
+
+			public Row(string name, string category, bool readOnly, Func<object> get, Action<object> set)
+				: base(name, new Attribute[] { new CategoryAttribute(category) })
+			{
+				_readOnly = readOnly;
+				_get = get;
+				_set = set;
+			}
+
+			public override Type ComponentType { get { return typeof(PropertyView); } }
+			public override bool IsReadOnly { get { return _readOnly; } }
+			public override Type PropertyType { get { return typeof(string); } }
+			public override bool CanResetValue(object component) { return false; }
+			public override object GetValue(object component) { return Convert.ToString(_get()); }
+			public override void ResetValue(object component) { }
+			public override void SetValue(object component, object value) { _set(value); }
+			public override bool ShouldSerializeValue(object component) { return false; }
 		}
 	}
 }

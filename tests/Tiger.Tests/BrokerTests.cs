@@ -140,6 +140,22 @@ namespace Tiger.Tests
         }
 
         [Fact]
+        public void DisposeLetsGoOfTempFoldersAndDocumentsAndALaterCallLoadsAgain()
+        {
+            using (var host = new TestHost())
+            {
+                var broker = host.Broker<IPCMCDSTypeDataBroker>();
+                var document = broker.GetCDSTypeData(host.Ied).TypeDataDocument;
+                string file = host.Broker<ISCLTypeDataBroker>().GetSCLTypeData(host.Ied).GetTypeDataFile();
+
+                ((IDisposable)host.Tiger).Dispose();
+
+                Assert.False(Directory.Exists(Path.GetDirectoryName(file)));
+                Assert.NotSame(document, broker.GetCDSTypeData(host.Ied).TypeDataDocument);
+            }
+        }
+
+        [Fact]
         public void DesignResourcesAreRebuiltWhenTheTerminologyChanges()
         {
             using (var host = new TestHost())

@@ -166,7 +166,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger
                 var path = nso.Kernel.GetConnPackInfo(nso.PCMObjectType);
                 // For example, with version "2.0" this gives <ConnPack path>\Application
                 // Designs\2.0\Language Support\EN\IEC61850\ad.resources.
-                return System.IO.Path.Combine(path.Path, "Application Designs", _currentIedVersion, @"Language Support\EN\IEC61850\ad.resources");
+                return System.IO.Path.Combine(path.Path, "Application Designs", _currentIedVersion, @"Language Support\EN\IEC61850\ad.resources".Replace('\\', System.IO.Path.DirectorySeparatorChar));
             }
             else
             {

@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Communication;
@@ -152,6 +153,22 @@ namespace Tiger.Tests
 
                 Assert.False(Directory.Exists(Path.GetDirectoryName(file)));
                 Assert.NotSame(document, broker.GetCDSTypeData(host.Ied).TypeDataDocument);
+            }
+        }
+
+        [Fact]
+        public void AnIedWithoutOrderCodeAsksItsDesignVersionOnceAndKeepsIt()
+        {
+            using (var host = new TestHost("COM600", orderCode: ""))
+            {
+                var provider = host.Broker<IResourceManagerProvider>();
+                using (var driver = new DialogDriver(form => DialogResult.OK))
+                {
+                    Assert.Equal("PHPTOV", provider.GetApplicationDesignResources(host.Ied).GetString("PHPTOV"));
+                    Assert.Equal(Path.Combine(TestHost.ConnPackRoot, "Application Designs", "6.1", "Language Support", "EN", "IEC61850"),
+                        provider.GetApplicationDesignResourceDirectory(host.Ied));
+                    Assert.Single(driver.Seen);
+                }
             }
         }
 

@@ -126,6 +126,8 @@ namespace Tiger.Tests
                 Assert.Equal("Start value", localization.GetString("StrVal", CultureInfo.GetCultureInfo("en-US"), Terminology.IEC, host.Ied));
                 Assert.Equal("Pickup value", localization.GetString("StrVal", CultureInfo.GetCultureInfo("fi-FI"), Terminology.ANSI, host.Ied));
                 Assert.Equal("NoSuchKey", localization.GetString("NoSuchKey", CultureInfo.GetCultureInfo("en-US"), Terminology.IEC, host.Ied));
+                Assert.Equal("Start value", host.Broker<IPCMLocalization>().GetString("StrVal", CultureInfo.GetCultureInfo("en-US"), Terminology.IEC));
+                Assert.Equal("Pickup value", host.Broker<IPCMLanguageMappingBroker>().GetCommunicationEventDescriptions(CultureInfo.GetCultureInfo("en-US"), "ANSI")["StrVal"]);
             }
         }
 

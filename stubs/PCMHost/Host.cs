@@ -140,16 +140,7 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Host
 		public IPCMNavigatorStructureObject SelectedObject { get; set; }
 		public IPCMNavigatorStructureObject GetRoot() { return _root; }
 
-		public IEnumerable<Nso> All()
-		{
-			var stack = new Stack<Nso>(new[] { _root });
-			while (stack.Count > 0)
-			{
-				var nso = stack.Pop();
-				yield return nso;
-				foreach (var child in nso.Children) stack.Push(child);
-			}
-		}
+		public IEnumerable<Nso> All() { return new[] { _root }.Concat(_root.Descendants()); }
 
 		public IPCMNavigatorStructureObject GetObject(Guid objectId) { return All().FirstOrDefault(n => n.GuidValue == objectId); }
 		public IPCMNavigatorStructureObject GetObject(IDataStructureObject dso) { return All().FirstOrDefault(n => n.Dso == dso); }
@@ -236,6 +227,7 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Host
 		}
 
 		public IPCMNavigatorStructureObject[] GetAllNodesOnObject() { return Children.ToArray(); }
+		public IEnumerable<Nso> Descendants() { return Children.SelectMany(c => new[] { c }.Concat(c.Descendants())); }
 		public override string ToString() { return Caption; }
 	}
 

@@ -31,7 +31,7 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Host
 			if (CDSResyncControlsEvent != null) CDSResyncControlsEvent(originatorTool, iedGuid);
 		}
 
-		private static IPCMNavigatorStructureObject Ied(IPCMNavigatorStructureObject nso)
+		internal static IPCMNavigatorStructureObject Ied(IPCMNavigatorStructureObject nso)
 		{
 			return nso.Dso.DataStructureObjectType == DataStructureObjectType.IED ? nso : nso.GetParent(DataStructureObjectType.IED);
 		}
@@ -244,7 +244,7 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Host
 
 		public IEditedParameter[] GetParameters(IPCMNavigatorStructureObject nso)
 		{
-			var ied = nso.Dso.DataStructureObjectType == DataStructureObjectType.IED ? nso : nso.GetParent(DataStructureObjectType.IED);
+			var ied = ConfigurationDataServer.Ied(nso);
 			return ((IPCMParameterTypeDataBroker)ied.PCMObjectType).GetParameters(nso)
 				.Select(type => (IEditedParameter)new EditedParameter(this, nso, type, Key(ied, type.NativeName))).ToArray();
 		}
@@ -262,15 +262,9 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Host
 		private static string Key(IPCMNavigatorStructureObject ied, string nativeName)
 		{
 			string function = nativeName.Split('.')[0];
-			var stack = new Stack<IPCMNavigatorStructureObject>(ied.GetAllNodesOnObject());
-			while (stack.Count > 0)
-			{
-				var nso = stack.Pop();
-				if (nso.Dso.DataStructureObjectType == DataStructureObjectType.FUNCTION && Equals(nso.Dso.GetPropertyValue("FunctionID"), function))
-					return nso.GuidValue + "/" + nativeName;
-				foreach (var child in nso.GetAllNodesOnObject()) stack.Push(child);
-			}
-			return ied.GuidValue + "/" + nativeName;
+			var owner = ((Nso)ied).Descendants().FirstOrDefault(nso => nso.Dso.DataStructureObjectType == DataStructureObjectType.FUNCTION
+				&& Equals(nso.Dso.GetPropertyValue("FunctionID"), function));
+			return (owner ?? ied).GuidValue + "/" + nativeName;
 		}
 
 		private class EditedParameter : IEditedParameter

@@ -126,10 +126,15 @@ namespace ParameterDispatcher.ParameterReader.ParameterFactory
 {
 	public static class ParameterFactory
 	{
+		private static IPCMNavigatorStructureObject Ied(IPCMNavigatorStructureObject nso)
+		{
+			return nso.Dso.DataStructureObjectType == DataStructureObjectType.IED ? nso : nso.GetParent(DataStructureObjectType.IED);
+		}
+
 		/// <summary>The parameters of nso through its IED's parameter cache; languageMapped keeps the IEC 61850 names.</summary>
 		public static IParameterTypeData[] CreateParameterTypeData(IPCMNavigatorStructureObject nso, bool languageMapped)
 		{
-			var iedNso = nso.Dso.DataStructureObjectType == DataStructureObjectType.IED ? nso : nso.GetParent(DataStructureObjectType.IED);
+			var iedNso = Ied(nso);
 			var cache = ((IParameterCacheBroker)iedNso.PCMObjectType).GetParameterCache(iedNso);
 			var fixesBroker = iedNso.PCMObjectType as IParameterTypedataFixesProviderBroker;
 			if (fixesBroker != null) fixesBroker.GetParameterTypedataFixesProvider(iedNso).GetParameterFixes(nso);
@@ -152,7 +157,7 @@ namespace ParameterDispatcher.ParameterReader.ParameterFactory
 
 		public static IPCMSettingGroupTypeData CreateSettingGroupTypeData(IPCMNavigatorStructureObject nso)
 		{
-			var iedNso = nso.Dso.DataStructureObjectType == DataStructureObjectType.IED ? nso : nso.GetParent(DataStructureObjectType.IED);
+			var iedNso = Ied(nso);
 			var doc = ((IPCMCDSTypeDataBroker)iedNso.PCMObjectType).GetCDSTypeData(iedNso).TypeDataDocument;
 			var groups = doc.DocumentElement.GetAttribute("settingGroups");
 			return new SettingGroupTypeData { SettingGroupCount = string.IsNullOrEmpty(groups) ? 1 : int.Parse(groups) };

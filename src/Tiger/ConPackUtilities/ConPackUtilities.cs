@@ -177,10 +177,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
 
         public static IPCMNavigatorStructureObject GetParentNso(IPCMNavigatorStructureObject nso, DataStructureObjectType type)
         {
-            var parent = nso.GetParent();
-            while (parent != null && parent.Dso.DataStructureObjectType != type)
-                parent = parent.GetParent();
-            return parent;
+            return nso.GetParent(type);
         }
 
         public static List<IPCMNavigatorStructureObject> GetChildNsos(IPCMNavigatorStructureObject rootNso, DataStructureObjectType type)

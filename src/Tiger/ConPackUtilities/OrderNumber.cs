@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -19,6 +20,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
     /// </summary>
     public class OrderNumber
     {
+        private static readonly ConcurrentDictionary<string, XDocument> Tables = new ConcurrentDictionary<string, XDocument>();
         private XDocument _productTypeCodesDoc;
         private List<string> _productTypes = new List<string>();
         private List<OptionSetConfiguration> _options = new List<OptionSetConfiguration>();
@@ -34,9 +36,12 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
             return !string.IsNullOrEmpty(icmOrderCode);
         }
 
+        /// <summary>
+        /// The order code table of the ConnPack, read once.
+        /// </summary>
         internal static XDocument LoadTable(IPCMNavigatorStructureObject nso)
         {
-            return XDocument.Load(Path.Combine(ConPackUtilities.GetDescriptionFileDirectory(nso), "OrderCodes.xml"));
+            return Tables.GetOrAdd(Path.Combine(ConPackUtilities.GetDescriptionFileDirectory(nso), "OrderCodes.xml"), XDocument.Load);
         }
 
         public void Xml_LoadProductTypeCodesDoc(IPCMNavigatorStructureObject nso)

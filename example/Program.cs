@@ -30,13 +30,19 @@ namespace ExampleHost
 			var structure = kernel.Navigator.GetStructure(DataStructureType.SUBSTATION);
 			var substation = structure.CreateObject(structure.GetRoot(), "Substation");
 			var bay = structure.CreateObject(structure.CreateObject(substation, "Voltage Level"), "Bay");
+			// REU615_1 stands for an IED engineered earlier: it comes with its order code, not through the wizard.
+			var userManagement = (UserManagement)kernel.GetToolDescriptorInstance("UMS");
+			userManagement.ShowWizards = false;
 			var ied = structure.CreateObject(bay, "REU615", new Guid("5a1e0000-0000-4000-8000-000000000615"), "REU615_1");
+			userManagement.ShowWizards = true;
 			ied.Dso.SetPropertyValue("OrderCode", "HBUBAEAEANC1BNN1XH");
 			// Engineered with ConnPack 5.1.2, whose 6.1 design has the fault that the fix verb repairs.
 			ied.Dso.SetPropertyValue("ConPackBuild", "5.1.2");
 			((HostProjectDataServer)kernel.ProjectDataServer).Open("Example");
 
 			Application.EnableVisualStyles();
+			// As the host does, an exception out of an object type's call is reported in the message log.
+			Application.ThreadException += (s, e) => new PCMToolMessage(e.Exception.ToString(), Category.Error);
 			using (var form = new NavigatorForm(kernel, objectType))
 				Application.Run(form);
 			((HostProjectDataServer)kernel.ProjectDataServer).Close();
@@ -71,6 +77,9 @@ namespace ExampleHost
 				_tree.SelectedNode = e.Node;
 				VerbMenu((IPCMNavigatorStructureObject)e.Node.Tag).Show(_tree, e.Location);
 			};
+			// The tree follows every change of the structures, also those made by the object type's windows.
+			foreach (var type in new[] { DataStructureType.SUBSTATION, DataStructureType.STATION })
+				kernel.Navigator.GetStructure(type).Changed += () => BeginInvoke(new Action(Fill));
 			Fill();
 		}
 
@@ -120,7 +129,7 @@ namespace ExampleHost
 				foreach (var verb in nso.PCMObjectType.GetVerbs(nso).Where(v => v.Visible))
 				{
 					var clicked = verb;
-					menu.Items.Add(verb.Caption, null, (s, e) => { clicked.PerformClick(nso); Fill(); });
+					menu.Items.Add(verb.Caption, null, (s, e) => clicked.PerformClick(nso));
 				}
 				var tools = new ToolStripMenuItem("Tools");
 				foreach (string tool in nso.PCMObjectType.ObjectTools ?? new string[0]) tools.DropDownItems.Add(tool);
@@ -130,10 +139,7 @@ namespace ExampleHost
 					ports.DropDownItems.Add(port.Name + ": " + port.AddressParameterName);
 				menu.Items.Add(ports);
 				menu.Items.Add("Resync from ACT", null, (s, e) =>
-				{
-					((ConfigurationDataServer)_kernel.GetServiceTool("ConfigurationDataServer")).Resync(new HostTool("ACTMain"), nso.GuidValue);
-					Fill();
-				});
+					((ConfigurationDataServer)_kernel.GetServiceTool("ConfigurationDataServer")).Resync(new HostTool("ACTMain"), nso.GuidValue));
 				var documents = new ToolStripMenuItem("Documents");
 				foreach (var document in ((IPCMDocumentViewer)nso.PCMObjectType).GetDocumentVerbs(nso))
 					documents.DropDownItems.Add(document.Caption + " (" + document.Path + ")");
@@ -141,12 +147,9 @@ namespace ExampleHost
 			}
 			if (nso.Dso.DataStructureObjectType == DataStructureObjectType.BAY)
 				menu.Items.Add("New " + _objectType.Name, null, (s, e) =>
-				{
-					_kernel.Navigator.ActiveStructure.CreateObject(nso, _objectType.Name, Guid.NewGuid(), _objectType.Name + "_" + (nso.GetAllNodesOnObject().Length + 1));
-					Fill();
-				});
+					_kernel.Navigator.ActiveStructure.CreateObject(nso, _objectType.Name, Guid.NewGuid(), _objectType.Name + "_" + (nso.GetAllNodesOnObject().Length + 1)));
 			if (nso.GetParent() != null)
-				menu.Items.Add("Delete", null, (s, e) => { _kernel.Navigator.ActiveStructure.DeleteObject(nso); Fill(); });
+				menu.Items.Add("Delete", null, (s, e) => _kernel.Navigator.ActiveStructure.DeleteObject(nso));
 			return menu;
 		}
 	}

@@ -11,8 +11,9 @@ using DRAVEVIO.PCM.PCMInterfaces;
 namespace DRAVEVIO.FI.ConfigurationWizardTiger
 {
     /// <summary>
-    /// Wizard page of the REU615: sets the IED's configuration type (TIGER_CONFEX.ConfType) and
-    /// shows the progress of the dispatchers that load its type data.
+    /// Wizard page of the REU615: sets the IED's configuration type (TIGER_CONFEX.ConfType), its
+    /// order code from the chosen configuration and IED version, and shows the progress of the
+    /// dispatchers that load its type data.
     /// </summary>
     public class ConfigurationWizardTiger : IPCMConfigurationWizard
     {
@@ -28,11 +29,24 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
         public Control GetControl(IPCMNavigatorStructureObject nso)
         {
             var page = new UserControl();
+            var table = OrderNumber.LoadTable(nso).Root;
             var confTypes = new ComboBox { Dock = DockStyle.Top, DropDownStyle = ComboBoxStyle.DropDownList, Name = "ConfType" };
-            confTypes.Items.AddRange(OrderNumber.LoadTable(nso).Root.Elements("Configuration")
+            confTypes.Items.AddRange(table.Elements("Configuration")
                 .Select(c => (object)(string)c.Attribute("option")).Concat(new object[] { "Example" }).ToArray());
+            var versions = new ComboBox { Dock = DockStyle.Top, DropDownStyle = ComboBoxStyle.DropDownList, Name = "IEDVersion", DisplayMember = "IED_Version" };
+            versions.Items.AddRange(ConPackUtilities.GetAllOrderCodeVersionsInfo(nso).ToArray<object>());
+            EventHandler setOrderCode = (sender, e) =>
+            {
+                var version = versions.SelectedItem as OrderCodeVersionInfo;
+                if (version != null && confTypes.SelectedIndex >= 0 && !"Example".Equals(confTypes.SelectedItem))
+                    nso.Dso.SetPropertyValue("OrderCode", (string)table.Element("ProductType").Attribute("code") + confTypes.SelectedItem + version.Code);
+            };
             confTypes.SelectedIndexChanged += (sender, e) =>
                 nso.SetPropertyValue("ConfType", "TIGER_CONFEX", typeof(string), confTypes.SelectedItem);
+            confTypes.SelectedIndexChanged += setOrderCode;
+            versions.SelectedIndexChanged += setOrderCode;
+            page.Controls.Add(versions);
+            page.Controls.Add(new Label { Dock = DockStyle.Top, Text = "IED version" });
             page.Controls.Add(confTypes);
             page.Controls.Add(new Label { Dock = DockStyle.Top, Text = "Configuration" });
             page.Controls.Add(_progress);

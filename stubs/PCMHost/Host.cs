@@ -138,6 +138,8 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Host
 
 		public DataStructureType StructureType { get; private set; }
 		public IPCMNavigatorStructureObject SelectedObject { get; set; }
+		/// <summary>Raised after an object is created, inserted or deleted, as the navigator shows it.</summary>
+		public event Action Changed;
 		public IPCMNavigatorStructureObject GetRoot() { return _root; }
 
 		public IEnumerable<Nso> All() { return new[] { _root }.Concat(_root.Descendants()); }
@@ -174,12 +176,14 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Host
 			}
 			((Nso)parent).Add(nso);
 			if (hooks != null) hooks.ObjectCreate(parent, nso, HookPhase.Post);
+			RaiseChanged();
 			return nso;
 		}
 
 		public void InsertObject(IPCMNavigatorStructureObject nso, IPCMNavigatorStructureObject targetParent)
 		{
 			((Nso)targetParent).Add(new Nso(_kernel, (Dso)nso.Dso, nso.Caption, nso.PCMObjectType));
+			RaiseChanged();
 		}
 
 		public void DeleteObject(IPCMNavigatorStructureObject nso)
@@ -188,6 +192,12 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Host
 			if (hooks != null) hooks.ObjectDelete(nso.GetParent(), nso, HookPhase.Pre);
 			((Nso)nso.GetParent()).Children.Remove((Nso)nso);
 			if (hooks != null) hooks.ObjectDelete(nso.GetParent(), nso, HookPhase.Post);
+			RaiseChanged();
+		}
+
+		private void RaiseChanged()
+		{
+			if (Changed != null) Changed();
 		}
 	}
 
@@ -297,9 +307,10 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Host
 		}
 	}
 
+	/// <summary>The host shows wizards unless the user turned them off.</summary>
 	public class UserManagement : IPCMUserManagement
 	{
-		public bool ShowWizards { get; set; }
+		public bool ShowWizards { get; set; } = true;
 	}
 
 	/// <summary>A tool of the host, as the originator of a configuration resync.</summary>

@@ -25,6 +25,8 @@ namespace Tiger.Tests
         {
             Kernel = new Kernel(Path.Combine(Path.GetTempPath(), "TigerTests", Guid.NewGuid().ToString("N")), productFamily, debugMode, frameVersion ?? new Version(5, 0));
             Tiger = Kernel.LoadObjectType(Path.Combine(ConnPackRoot, "PCMFrame", "bin", "Tiger.dll"), "DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectType.TigerObject");
+            // The IEDs of a test stand for IEDs engineered earlier; a test that creates one through the wizard turns it on.
+            ((UserManagement)Kernel.GetToolDescriptorInstance("UMS")).ShowWizards = false;
             Substation = Kernel.Navigator.GetStructure(DataStructureType.SUBSTATION);
             var substation = Substation.CreateObject(Substation.GetRoot(), "Substation");
             Bay = Substation.CreateObject(Substation.CreateObject(substation, "Voltage Level"), "Bay");

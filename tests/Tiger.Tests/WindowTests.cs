@@ -69,6 +69,35 @@ namespace Tiger.Tests
         }
 
         [Fact]
+        public void ANewIedGetsItsOrderCodeFromTheVersionAndConfigurationChosenInTheWizard()
+        {
+            using (var host = new TestHost())
+            {
+                ((UserManagement)host.Kernel.GetToolDescriptorInstance("UMS")).ShowWizards = true;
+                bool finished = false;
+                IPCMNavigatorStructureObject ied;
+                using (new DialogDriver(form =>
+                {
+                    var versions = form.Controls.Find("IEDVersion", true).OfType<ComboBox>().Single();
+                    versions.SelectedItem = versions.Items.Cast<object>().Single(v => versions.GetItemText(v) == "4.0");
+                    form.Controls.Find("ConfType", true).OfType<ComboBox>().Single().SelectedItem = "A";
+                    ((DRAVEVIO.PCM.PCMConfigurationWizard.PCMConfigurationWizard)form).FinishButton.PerformClick();
+                    finished = true;
+                    return null;
+                }))
+                {
+                    ied = host.Substation.CreateObject(host.Bay, "REU615", Guid.NewGuid(), "IED2");
+                    Pump(() => finished);
+                }
+                Assert.Equal("HBUA1C", ied.Dso.GetPropertyValue("OrderCode"));
+                var verbs = host.Tiger.GetVerbs(ied).Select(v => v.Caption).ToArray();
+                Assert.Contains("Fault Records...", verbs);
+                Assert.DoesNotContain("Load Profile Records...", verbs);
+                Assert.True(InSubstation(host, ied));
+            }
+        }
+
+        [Fact]
         public void TheIedNameSetterAsksAgainForAnInvalidNameAndStoresAValidOne()
         {
             using (var host = new TestHost())

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Windows.Forms;
 using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.PCMInterfaces;
@@ -38,6 +39,12 @@ namespace ExampleHost
 			ied.Dso.SetPropertyValue("OrderCode", "HBUBAEAEANC1BNN1XH");
 			// Engineered with ConnPack 5.1.2, whose 6.1 design has the fault that the fix verb repairs.
 			ied.Dso.SetPropertyValue("ConPackBuild", "5.1.2");
+			// What the stand-in device of REU615_1 has recorded: two faults and one load profile.
+			var device = (IPCMDeviceCommunication)kernel.GetServiceTool("Communication");
+			string address = (string)ied.Dso.GetPropertyValue("IPAddress");
+			device.WriteFile(address, "FaultRecords/001.txt", Encoding.UTF8.GetBytes("2026-11-30 08:12:45.120;PHPTOV;Operate"), "ADMINISTRATOR", "");
+			device.WriteFile(address, "FaultRecords/002.txt", Encoding.UTF8.GetBytes("2026-12-02 14:03:10.885;CTSRCTF;Fail"), "ADMINISTRATOR", "");
+			device.WriteFile(address, "LoadProfile/001.txt", Encoding.UTF8.GetBytes("2026-12-01 00:00-24:00  U 20.4 kV  P 3.1 MW"), "ADMINISTRATOR", "");
 			((HostProjectDataServer)kernel.ProjectDataServer).Open("Example");
 
 			Application.EnableVisualStyles();

@@ -312,7 +312,7 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Host
 		public string[] GetFiles(string address, string folder, string user, string password)
 		{
 			string path = Path.Combine(DeviceFolder(address), folder);
-			return Directory.Exists(path) ? Directory.GetFiles(path).Select(f => folder + "/" + Path.GetFileName(f)).ToArray() : new string[0];
+			return Directory.Exists(path) ? Directory.GetFiles(path).OrderBy(f => f).Select(f => folder + "/" + Path.GetFileName(f)).ToArray() : new string[0];
 		}
 
 		public byte[] ReadFile(string address, string path, string user, string password)

@@ -1,9 +1,11 @@
 using System;
 using System.Diagnostics;
 using System.Linq;
+using System.Text;
 using System.Windows.Forms;
 using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.PCMInterfaces;
+using DRAVEVIO.PCM.PCMInterfaces.Communication;
 using DRAVEVIO.PCM.PCMInterfaces.Host;
 using Xunit;
 
@@ -127,6 +129,26 @@ namespace Tiger.Tests
                 Assert.Equal(TestHost.OrderCode61, host.Ied.Dso.GetPropertyValue("OrderCode"));
                 Assert.Equal("6.1", host.Ied.Dso.GetPropertyValue("IEDVersion"));
                 Assert.Contains("Load Profile Records...", host.Tiger.GetVerbs(host.Ied).Select(v => v.Caption));
+            }
+        }
+
+        [Theory]
+        [InlineData("Fault Records...", "faultForm1", "FaultRecords", "2026-11-30 08:12:45.120;PHPTOV;Operate", "2026-11-30 08:12:45.120  Three-phase overvoltage protection  Operate")]
+        [InlineData("Load Profile Records...", "LPRMain", "LoadProfile", "2026-12-01  U 20.4 kV", "2026-12-01  U 20.4 kV")]
+        public void RecordWindowsListTheRecordsThatTheIedsDeviceHolds(string verb, string formType, string folder, string record, string shown)
+        {
+            using (var host = new TestHost())
+            {
+                Func<Form> window = () => Application.OpenForms.Cast<Form>().Single(f => f.GetType().Name == formType);
+                host.Verb(verb).PerformClick(host.Ied);
+                Assert.Empty(window().Controls.OfType<ListBox>().Single().Items);
+                window().Close();
+
+                var device = (IPCMDeviceCommunication)host.Kernel.GetServiceTool("Communication");
+                device.WriteFile((string)host.Ied.Dso.GetPropertyValue("IPAddress"), folder + "/001.txt", Encoding.UTF8.GetBytes(record), "ADMINISTRATOR", "");
+                host.Verb(verb).PerformClick(host.Ied);
+                Assert.Equal(new object[] { shown }, window().Controls.OfType<ListBox>().Single().Items.Cast<object>());
+                window().Close();
             }
         }
 

@@ -32,6 +32,16 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
             if (string.IsNullOrEmpty(Address)) return null;
             return Communication.IsOnline(Address, protocol.ToString());
         }
+
+        /// <summary>
+        /// The text of each record file that the IED holds in the folder; none where it holds none.
+        /// </summary>
+        public string[] ReadRecords(string folder)
+        {
+            return Communication.GetFiles(Address, folder, "ADMINISTRATOR", string.Empty)
+                .Select(file => Encoding.UTF8.GetString(Communication.ReadFile(Address, file, "ADMINISTRATOR", string.Empty)).Trim())
+                .ToArray();
+        }
     }
 
     public partial class ConPackUtilities

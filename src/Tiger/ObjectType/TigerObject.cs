@@ -1783,12 +1783,12 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectType
             // Designs and the ConnPack version.
             assemblyLocation = Directory.GetParent(assemblyLocation).Parent.FullName;
             completeFileLocation = System.IO.Path.Combine(System.IO.Path.Combine(assemblyLocation, ApplicationDesignsPath), ocvi.ConPack_Version);
-            languageFileLocation = Path.Combine(Path.Combine(Path.Combine(completeFileLocation, "Language Support\\"), ConPackUtilities.ConPackUtilities.GetLanguage(e.Nso)), ConPackUtilities.ConPackUtilities.GetStandard(e.Nso));
+            languageFileLocation = Path.Combine(Path.Combine(Path.Combine(completeFileLocation, "Language Support"), ConPackUtilities.ConPackUtilities.GetLanguage(e.Nso)), ConPackUtilities.ConPackUtilities.GetStandard(e.Nso));
 
             // If the language and standard folder is missing, the English IEC folder is used.
             if (!Directory.Exists(languageFileLocation))
             {
-                languageFileLocation = Path.Combine(completeFileLocation, "Language Support\\EN\\IEC\\");
+                languageFileLocation = Path.Combine(Path.Combine(Path.Combine(completeFileLocation, "Language Support"), "EN"), "IEC");
             }
 
             // Only one fault record window exists; later clicks bring the existing window forward,

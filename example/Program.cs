@@ -8,6 +8,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
+using DRAVEVIO.PCM.Data;
 using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Communication;
@@ -110,17 +111,21 @@ namespace ExampleHost
 			structure.SelectedObject = nso;
 			if (nso.PCMObjectType != null)
 			{
+				// The object type's own properties, then the IED's properties that are browsable by the object type's rule.
+				var objectTypeRows = nso.PCMObjectType.GetProperties(nso).Cast<PropertyDescriptor>()
+					.Select(pd => new PropertyView.Row(pd.Name, pd.DisplayName, pd.Category, true, () => pd.GetValue(nso.PCMObjectType), null));
 				((IPropertyDescriptorBroker)nso.PCMObjectType).InitializePropertyAttributes(nso.Dso, nso.PCMObjectType);
-				var handler = ((IPCMObjectType_v2)nso.PCMObjectType).GetProperties(nso);
-				_properties.SelectedObject = new PropertyView(TypeDescriptor.GetProperties(handler).Cast<PropertyDescriptor>()
-					.Where(pd => nso.Dso.HasProperty(pd.Name))
-					.Select(pd => new PropertyView.Row(pd.Name, pd.Category, pd.IsReadOnly, () => nso.Dso.GetPropertyValue(pd.Name), v => nso.Dso.SetPropertyValue(pd.Name, v))));
+				var handler = TypeDescriptor.GetProperties(((IPCMObjectType_v2)nso.PCMObjectType).GetProperties(nso));
+				var iedRows = ((PropertyBag)nso.Dso.GetPropertyTable()).Properties.Where(spec => spec.Attributes.Contains(BrowsableAttribute.Yes))
+					.Select(spec => new PropertyView.Row(spec.Name, spec.Name, handler[spec.Name] != null ? handler[spec.Name].Category : "IED",
+						handler[spec.Name] != null && handler[spec.Name].IsReadOnly, () => nso.Dso.GetPropertyValue(spec.Name), v => nso.Dso.SetPropertyValue(spec.Name, v)));
+				_properties.SelectedObject = new PropertyView(objectTypeRows.Concat(iedRows));
 			}
 			else if (nso.Dso.DataStructureObjectType == DataStructureObjectType.FUNCTION)
 			{
 				var pads = (IParameterDataServer)_kernel.GetServiceTool("ParameterDataServer");
 				_properties.SelectedObject = new PropertyView(pads.GetParameters(nso)
-					.Select(p => new PropertyView.Row(p.TypeData.NativeName, "Parameters", false, p.GetValue, p.SetValue)));
+					.Select(p => new PropertyView.Row(p.TypeData.NativeName, p.TypeData.NativeName, "Parameters", false, p.GetValue, p.SetValue)));
 			}
 			else
 			{
@@ -178,8 +183,8 @@ namespace ExampleHost
 			private readonly Func<object> _get;
 			private readonly Action<object> _set;
 
-			public Row(string name, string category, bool readOnly, Func<object> get, Action<object> set)
-				: base(name, new Attribute[] { new CategoryAttribute(category) })
+			public Row(string name, string displayName, string category, bool readOnly, Func<object> get, Action<object> set)
+				: base(name, new Attribute[] { new CategoryAttribute(category), new DisplayNameAttribute(displayName) })
 			{
 				_readOnly = readOnly;
 				_get = get;

@@ -81,12 +81,7 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
 
     public class PreconfigurationDispatcher_v2 : IPreconfigurationDispatcher
     {
-        public PreconfigurationDispatcher_v2(IPCMNavigatorStructureObject nso)
-        {
-            Nso = nso;
-        }
-
-        public IPCMNavigatorStructureObject Nso { get; private set; }
+        public PreconfigurationDispatcher_v2(IPCMNavigatorStructureObject nso) { }
     }
 
     /// <summary>

@@ -83,20 +83,16 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Host
 
 		public HostProjectDataServer(Kernel kernel) { _kernel = kernel; }
 
-		public string ProjectName { get; private set; }
-
 		public void Open(string projectName)
 		{
-			ProjectName = projectName;
 			foreach (var hooks in _kernel.ObjectTypes.OfType<IPCMProjectHooks>())
 				hooks.ProjectOpen("localhost", projectName, Guid.Empty.ToString(), HookPhase.Post);
-			RaiseOpened(projectName);
+			RaiseOpened();
 		}
 
 		public void Close()
 		{
-			RaiseClosed(ProjectName);
-			ProjectName = null;
+			RaiseClosed();
 		}
 	}
 

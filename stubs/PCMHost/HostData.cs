@@ -69,7 +69,7 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Host
 					TypeObjectId = Guid.Parse((string)type.Attribute("guid")),
 					Name = (string)type.Attribute("name"),
 					ExecutionTimeUs = (int?)type.Attribute("execTimeUs") ?? 0,
-					Outputs = type.Elements(Act + "OUT").Select(o => new SignalType { TypeObjectId = Guid.Parse((string)o.Attribute("guid")), Name = (string)o.Attribute("name") }).ToList(),
+					Outputs = type.Elements(Act + "OUT").Select(o => new SignalType { TypeObjectId = Guid.Parse((string)o.Attribute("guid")) }).ToList(),
 					Rules = type.Elements(Common + "CreationRule").Select(r => (ICreationRule)new CreationRule
 					{
 						CycleTimeMs = (int)r.Attribute("cycleTimeMs"),
@@ -201,7 +201,6 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Host
 		private class SignalType : ISignalTypeDescriptor, ISignal
 		{
 			public Guid TypeObjectId { get; set; }
-			public string Name { get; set; }
 			public ISignalTypeDescriptor GetTypeDescriptor() { return this; }
 		}
 

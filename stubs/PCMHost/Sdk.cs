@@ -1,5 +1,7 @@
 // Stand-in for the engineering host's SDK (not available here): the declarations that the object
-// type and the plain host stand-in call, nothing more.
+// type and the plain host stand-in call, nothing more. It also holds a stand-in for the third-party
+// Crownwood.DotNetMagic status enum, the host's message log (PCMToolMessage, PCMToolException), the
+// host's property grid base (GlobalizedObject) and the host's configuration wizard window.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -31,8 +33,8 @@ namespace DRAVEVIO.PCM.Data.EnumTypes
 
 namespace DRAVEVIO.PCM.Data.Events
 {
-	public class ProjectOpenedPostEventArgs : EventArgs { public string ProjectName; }
-	public class ProjectClosedPostEventArgs : EventArgs { public string ProjectName; }
+	public class ProjectOpenedPostEventArgs : EventArgs { }
+	public class ProjectClosedPostEventArgs : EventArgs { }
 }
 
 namespace DRAVEVIO.PCM.Data
@@ -85,14 +87,14 @@ namespace DRAVEVIO.PCM.Data
 		public event ProjectOpenedPostEventHandler OpenProjectPostEvent;
 		public event EventHandler<Events.ProjectClosedPostEventArgs> CloseProjectPostEvent;
 
-		protected void RaiseOpened(string name)
+		protected void RaiseOpened()
 		{
-			if (OpenProjectPostEvent != null) OpenProjectPostEvent(new Events.ProjectOpenedPostEventArgs { ProjectName = name });
+			if (OpenProjectPostEvent != null) OpenProjectPostEvent(new Events.ProjectOpenedPostEventArgs());
 		}
 
-		protected void RaiseClosed(string name)
+		protected void RaiseClosed()
 		{
-			if (CloseProjectPostEvent != null) CloseProjectPostEvent(this, new Events.ProjectClosedPostEventArgs { ProjectName = name });
+			if (CloseProjectPostEvent != null) CloseProjectPostEvent(this, new Events.ProjectClosedPostEventArgs());
 		}
 	}
 }
@@ -296,8 +298,7 @@ namespace DRAVEVIO.PCM.PCMInterfaces
 
 	public class PCMVerb_v2 : PCMVerb
 	{
-		public PCMVerb_v2(string caption, string id) : base(caption) { Id = id; }
-		public string Id { get; private set; }
+		public PCMVerb_v2(string caption, string id) : base(caption) { }
 	}
 
 	public class PCMVerbCollection : List<PCMVerb> { }
@@ -392,18 +393,17 @@ namespace DRAVEVIO.PCM.PCMConfigurationWizard
 			var broker = nso.PCMObjectType as IPCMConfigurationWizardBroker;
 			_page = broker.GetConfigurationWizard().GetControl(nso);
 			_page.Dock = DockStyle.Fill;
-			FinishButton = new Button { Text = "Finish", Dock = DockStyle.Bottom };
-			FinishButton.Click += (s, e) =>
+			var finish = new Button { Text = "Finish", Dock = DockStyle.Bottom };
+			finish.Click += (s, e) =>
 			{
 				if (FinishClick != null) FinishClick(this, EventArgs.Empty);
 				Close();
 			};
 			Controls.Add(_page);
-			Controls.Add(FinishButton);
+			Controls.Add(finish);
 		}
 
 		public Crownwood.DotNetMagic.Controls.Status EnableNextButton { get; set; }
-		public Button FinishButton { get; private set; }
 		public event EventHandler FinishClick;
 		public Control GetWizardControl() { return _page; }
 	}

@@ -64,11 +64,9 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Communication
 		public PCMCommunicationPortDefinition_v2(string name, bool isFront, string defaultAddress, bool enabled, string caption, bool isDefault, string addressParameterName)
 		{
 			Name = name;
-			DefaultAddress = defaultAddress;
 			AddressParameterName = addressParameterName;
 		}
 		public string Name { get; private set; }
-		public string DefaultAddress { get; private set; }
 		public string AddressParameterName { get; private set; }
 	}
 
@@ -85,10 +83,8 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Communication
 		public PCMProtocolDefinition_v2(string name, int priority, string version, FileTransferType fileTransfer, ParameterAccessType parameterAccess,
 			PCMCommunicationPortDefinition_v2[] ports, bool isDefault, MainPhaseEnum phase)
 		{
-			Name = name;
 			Ports = ports;
 		}
-		public string Name { get; private set; }
 		public PCMCommunicationPortDefinition_v2[] Ports { get; private set; }
 	}
 }
@@ -117,10 +113,10 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces
 namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData
 {
 	public interface ICDSTypeSystem { IFBTypeDescriptor LookupFBTypeDescriptor(Guid typeId); }
-	public interface IFBTypeDescriptor { Guid TypeObjectId { get; } string Name { get; } int ExecutionTimeUs { get; } IList<ICreationRule> GetCreationRules(); }
+	public interface IFBTypeDescriptor { Guid TypeObjectId { get; } int ExecutionTimeUs { get; } IList<ICreationRule> GetCreationRules(); }
 	public interface ICreationRule { int CycleTimeMs { get; } IList<IPIDInstance> GetPIDInstanceList(); }
 	public interface IPIDInstance { int InstanceNumber { get; } int ExecutionOrder { get; } }
-	public interface ISignalTypeDescriptor { Guid TypeObjectId { get; } string Name { get; } }
+	public interface ISignalTypeDescriptor { Guid TypeObjectId { get; } }
 }
 
 namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData
@@ -154,9 +150,9 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer
 	public delegate void EditedParameterChangedEventHandler(string nativeName, IPCMNavigatorStructureObject nso, object oldValue, object newValue, string userName, string computerName);
 
 	public interface IParameterTypeData { string NativeName { get; } string IEC61850Name { get; } object DefaultValue { get; } }
-	public interface IParameterMenu { string Name { get; } IParameterMenu[] SubMenus { get; } string[] ParameterNames { get; } }
+	public interface IParameterMenu { }
 	public interface IPCMParameterDispatcher { }
-	public interface IPCMSettingGroupTypeData { int SettingGroupCount { get; } }
+	public interface IPCMSettingGroupTypeData { }
 
 	public interface IEditedParameter
 	{

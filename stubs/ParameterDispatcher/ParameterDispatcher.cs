@@ -9,16 +9,13 @@ using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
 using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
-using ParameterDispatcher.ParameterReader.Metadata.Interfaces;
 using ParameterDispatcher.ParameterReader.ParameterCache;
-using ParameterDispatcher.ParameterReader.TypedataFixes;
 
 namespace ParameterDispatcher
 {
 	public class ParameterDispatcher : IPCMParameterDispatcher
 	{
-		public ParameterDispatcher(IPCMNavigatorStructureObject nso) { Nso = nso; }
-		public IPCMNavigatorStructureObject Nso { get; private set; }
+		public ParameterDispatcher(IPCMNavigatorStructureObject nso) { }
 	}
 }
 
@@ -37,17 +34,9 @@ namespace ParameterDispatcher.ParameterReader
 		public object DefaultValue { get; set; }
 	}
 
-	internal class ParameterMenu : IParameterMenu
-	{
-		public string Name { get; set; }
-		public IParameterMenu[] SubMenus { get; set; }
-		public string[] ParameterNames { get; set; }
-	}
+	internal class ParameterMenu : IParameterMenu { }
 
-	internal class SettingGroupTypeData : IPCMSettingGroupTypeData
-	{
-		public int SettingGroupCount { get; set; }
-	}
+	internal class SettingGroupTypeData : IPCMSettingGroupTypeData { }
 }
 
 namespace ParameterDispatcher.ParameterReader.Metadata.Interfaces
@@ -57,8 +46,8 @@ namespace ParameterDispatcher.ParameterReader.Metadata.Interfaces
 
 namespace ParameterDispatcher.ParameterReader.TypedataFixes
 {
-	public interface IParameterTypedataFixes { IParameterMetadata ParameterMetadata { get; set; } }
-	public interface IParameterTypedataFixesProvider { IParameterTypedataFixes GetParameterFixes(IPCMNavigatorStructureObject parameterOwningNso); }
+	public interface IParameterTypedataFixes { }
+	public interface IParameterTypedataFixesProvider { }
 	public interface IParameterTypedataFixesProviderBroker { IParameterTypedataFixesProvider GetParameterTypedataFixesProvider(IPCMNavigatorStructureObject iedNso); }
 }
 
@@ -136,8 +125,6 @@ namespace ParameterDispatcher.ParameterReader.ParameterFactory
 		{
 			var iedNso = Ied(nso);
 			var cache = ((IParameterCacheBroker)iedNso.PCMObjectType).GetParameterCache(iedNso);
-			var fixesBroker = iedNso.PCMObjectType as IParameterTypedataFixesProviderBroker;
-			if (fixesBroker != null) fixesBroker.GetParameterTypedataFixesProvider(iedNso).GetParameterFixes(nso);
 			var parameters = cache.GetParameters(nso);
 			if (languageMapped) return parameters;
 			return parameters.Select(p => (IParameterTypeData)new ParameterTypeData { NativeName = p.NativeName, IEC61850Name = p.NativeName, DefaultValue = p.DefaultValue }).ToArray();
@@ -145,22 +132,12 @@ namespace ParameterDispatcher.ParameterReader.ParameterFactory
 
 		public static IParameterMenu CreateParameterMenu(IPCMNavigatorStructureObject nso, bool languageMapped)
 		{
-			var parameters = CreateParameterTypeData(nso, languageMapped);
-			return new ParameterMenu
-			{
-				Name = nso.Caption,
-				SubMenus = parameters.GroupBy(p => p.NativeName.Split('.')[0])
-					.Select(g => (IParameterMenu)new ParameterMenu { Name = g.Key, SubMenus = new IParameterMenu[0], ParameterNames = g.Select(p => p.IEC61850Name).ToArray() }).ToArray(),
-				ParameterNames = new string[0]
-			};
+			return new ParameterMenu();
 		}
 
 		public static IPCMSettingGroupTypeData CreateSettingGroupTypeData(IPCMNavigatorStructureObject nso)
 		{
-			var iedNso = Ied(nso);
-			var doc = ((IPCMCDSTypeDataBroker)iedNso.PCMObjectType).GetCDSTypeData(iedNso).TypeDataDocument;
-			var groups = doc.DocumentElement.GetAttribute("settingGroups");
-			return new SettingGroupTypeData { SettingGroupCount = string.IsNullOrEmpty(groups) ? 1 : int.Parse(groups) };
+			return new SettingGroupTypeData();
 		}
 	}
 }

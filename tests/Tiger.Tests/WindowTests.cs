@@ -42,7 +42,7 @@ namespace Tiger.Tests
                     frameFor = form.Text;
                     var confType = form.Controls.Find("ConfType", true).OfType<ComboBox>().Single();
                     confType.SelectedItem = "Example";
-                    ((DRAVEVIO.PCM.PCMConfigurationWizard.PCMConfigurationWizard)form).FinishButton.PerformClick();
+                    form.Controls.OfType<Button>().Single(b => b.Text == "Finish").PerformClick();
                     return null;
                 }))
                 {
@@ -83,7 +83,7 @@ namespace Tiger.Tests
                     var versions = form.Controls.Find("IEDVersion", true).OfType<ComboBox>().Single();
                     versions.SelectedItem = versions.Items.Cast<object>().Single(v => versions.GetItemText(v) == "4.0");
                     form.Controls.Find("ConfType", true).OfType<ComboBox>().Single().SelectedItem = "A";
-                    ((DRAVEVIO.PCM.PCMConfigurationWizard.PCMConfigurationWizard)form).FinishButton.PerformClick();
+                    form.Controls.OfType<Button>().Single(b => b.Text == "Finish").PerformClick();
                     finished = true;
                     return null;
                 }))

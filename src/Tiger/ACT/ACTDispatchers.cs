@@ -3,9 +3,9 @@ using DRAVEVIO.PCM.Tools.ACTInterfaces;
 
 namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ACT
 {
-    public class ACTDispatcher_V2 : NsoDispatcher, IPCMACTDispatcher
+    public class ACTDispatcher_V2 : IPCMACTDispatcher
     {
-        public ACTDispatcher_V2(IPCMNavigatorStructureObject nso) : base(nso) { }
+        public ACTDispatcher_V2(IPCMNavigatorStructureObject nso) { }
     }
 
     /// <summary>For frames from 4.8, with easy GOOSE engineering.</summary>

@@ -21,7 +21,6 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
     public class OrderNumber
     {
         private static readonly ConcurrentDictionary<string, XDocument> Tables = new ConcurrentDictionary<string, XDocument>();
-        private XDocument _productTypeCodesDoc;
         private List<string> _productTypes = new List<string>();
         private List<OptionSetConfiguration> _options = new List<OptionSetConfiguration>();
         private string _orderCode = string.Empty;
@@ -46,7 +45,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
 
         public void Xml_LoadProductTypeCodesDoc(IPCMNavigatorStructureObject nso)
         {
-            _productTypeCodesDoc = LoadTable(nso);
+            LoadTable(nso);
         }
 
         public void Init_ProductTypes(IPCMNavigatorStructureObject nso)
@@ -56,8 +55,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
 
         public void InitOptions(IPCMNavigatorStructureObject nso)
         {
-            var doc = _productTypeCodesDoc ?? LoadTable(nso);
-            _options = doc.Root.Elements("Configuration")
+            _options = LoadTable(nso).Root.Elements("Configuration")
                 .Select(c => new OptionSetConfiguration { Option = (string)c.Attribute("option"), LayoutFile = (string)c.Attribute("layoutFile") }).ToList();
         }
 

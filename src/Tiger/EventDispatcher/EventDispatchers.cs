@@ -4,13 +4,13 @@ using DRAVEVIO.PCM.Tools.PCMEVTAuditLogEventsInterface;
 
 namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.EventDispatcher
 {
-    public class EventDispatcher_v2 : NsoDispatcher, IPCMEventListDispatcher
+    public class EventDispatcher_v2 : IPCMEventListDispatcher
     {
-        public EventDispatcher_v2(IPCMNavigatorStructureObject nso) : base(nso) { }
+        public EventDispatcher_v2(IPCMNavigatorStructureObject nso) { }
     }
 
-    public class AuditLogEventDispatcher : NsoDispatcher, IPCMAuditLogEventListDispatcher
+    public class AuditLogEventDispatcher : IPCMAuditLogEventListDispatcher
     {
-        public AuditLogEventDispatcher(IPCMNavigatorStructureObject nso) : base(nso) { }
+        public AuditLogEventDispatcher(IPCMNavigatorStructureObject nso) { }
     }
 }

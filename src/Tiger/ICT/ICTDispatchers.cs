@@ -4,9 +4,9 @@ using DRAVEVIO.PCM.Tools.IIEDSummary;
 
 namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ICT
 {
-    public class PCMIEDCompareDispatcher : NsoDispatcher, IPCMIEDCompareDispatcher
+    public class PCMIEDCompareDispatcher : IPCMIEDCompareDispatcher
     {
-        public PCMIEDCompareDispatcher(IPCMNavigatorStructureObject nso) : base(nso) { }
+        public PCMIEDCompareDispatcher(IPCMNavigatorStructureObject nso) { }
     }
 
     public class IEDSummaryDispatcher : IPCMIEDSummaryDispatcher { }

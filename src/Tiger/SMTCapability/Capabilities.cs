@@ -10,8 +10,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.SMTCapability
     public class GDECapability : IPCMGDECapability { }
     public class EVTCapability : IPCMEVTCapability { }
 
-    public class SCLCapability_v3 : NsoDispatcher, ISCLCapabilityTypeData
+    public class SCLCapability_v3 : ISCLCapabilityTypeData
     {
-        public SCLCapability_v3(IPCMNavigatorStructureObject nso) : base(nso) { }
+        public SCLCapability_v3(IPCMNavigatorStructureObject nso) { }
     }
 }

@@ -3,13 +3,13 @@ using DRAVEVIO.PCM.PCMInterfaces.Tools.XhmiEventFiltering;
 
 namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.XHMIEventFiltering
 {
-    public class XhmiEventFilteringDispatcher : NsoDispatcher, IXhmiEventFilteringDispatcher
+    public class XhmiEventFilteringDispatcher : IXhmiEventFilteringDispatcher
     {
-        public XhmiEventFilteringDispatcher(IPCMNavigatorStructureObject nso) : base(nso) { }
+        public XhmiEventFilteringDispatcher(IPCMNavigatorStructureObject nso) { }
     }
 
-    public class XhmiEventTypeData : NsoDispatcher, IXhmiEventFilteringTypeData
+    public class XhmiEventTypeData : IXhmiEventFilteringTypeData
     {
-        public XhmiEventTypeData(IPCMNavigatorStructureObject nso) : base(nso) { }
+        public XhmiEventTypeData(IPCMNavigatorStructureObject nso) { }
     }
 }

@@ -6,8 +6,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils
     {
         public enum Of
         {
-            ED1,
-            ED2
+            ED1
         }
     }
 
@@ -24,9 +23,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils
     {
         public static ParameterNames GetParameterNamesInstance(IPCMNavigatorStructureObject nso, SclEdition.Of edition)
         {
-            return edition == SclEdition.Of.ED2
-                ? new ParameterNames { FrontPort = "LD0.LLN0.IPAddrFrt.setVal", RearPort = "LD0.LLN0.IPAddr.setVal" }
-                : new ParameterNames { FrontPort = "LD0.LLN0.NamPlt.eIpFront", RearPort = "LD0.LLN0.NamPlt.eIp" };
+            return new ParameterNames { FrontPort = "LD0.LLN0.NamPlt.eIpFront", RearPort = "LD0.LLN0.NamPlt.eIp" };
         }
     }
 }

@@ -1,0 +1,6 @@
+using DRAVEVIO.PCM.Tools.LCT;
+
+namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger
+{
+    public class LCTDispatcher : ILCTDispatcher { }
+}

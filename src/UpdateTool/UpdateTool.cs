@@ -40,6 +40,7 @@ namespace DRAVEVIO.FI.Tiger.UpdateTool
                     iedNso.Dso.CreatePropertySpec(new PropertySpec("IEDVersion", typeof(string)));
                 iedNso.Dso.SetPropertyValue("IEDVersion", chosen.IED_Version);
                 ConPackUtilities.SetADFilePath(iedNso, string.Empty);
+                ConPackUtilities.ReloadTypeData(iedNso);
             }
         }
     }

@@ -103,6 +103,12 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Host
 					}
 				}
 			}
+			foreach (var connection in application.Elements(Common + "Connection"))
+				model.Connections.Add(new Connection
+				{
+					Source = model.Block((string)connection.Attribute("source")), Output = (string)connection.Attribute("output"),
+					Target = model.Block((string)connection.Attribute("target"))
+				});
 			return model;
 		}
 
@@ -130,18 +136,36 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Host
 					t.POUs.Select(p => new XElement(Common + "POU", new XAttribute("name", p.Name),
 						p.FunctionBlocks.Cast<FunctionBlock>().Select(b => new XElement(Common + "FB", new XAttribute("guid", b.ObjectId), new XAttribute("type", b.Type.TypeObjectId),
 							new XAttribute("name", b.Name), new XAttribute("instance", b.InstanceNumber), new XAttribute("order", b.ExecutionOrder),
-							new XAttribute("outputs", string.Join(",", b.Outputs.Select(o => o.TypeObjectId)))))))))).Save(StoreFile(model.IedNso));
+							new XAttribute("outputs", string.Join(",", b.Outputs.Select(o => o.TypeObjectId))))))))),
+				model.Connections.Select(c => new XElement(Common + "Connection", new XAttribute("source", c.Source.ObjectId), new XAttribute("output", c.Output),
+					new XAttribute("target", c.Target.ObjectId)))).Save(StoreFile(model.IedNso));
 		}
 
 		private class IedModel : IIED, ICDSTypeSystem
 		{
 			public readonly List<FBType> Types = new List<FBType>();
+			public readonly List<Connection> Connections = new List<Connection>();
 			public IPCMNavigatorStructureObject IedNso;
 			public readonly Display Display = new Display();
 			public IList<IApplication> Applications { get; } = new List<IApplication>();
 			public ILHMIDisplay LHMIDisplay { get { return Display; } }
 			public IEnumerable<FunctionBlock> Blocks { get { return Applications.SelectMany(a => a.Tasks).SelectMany(t => t.POUs).SelectMany(p => ((POU)p).Blocks); } }
 			public IFBTypeDescriptor LookupFBTypeDescriptor(Guid typeId) { return Types.FirstOrDefault(t => t.TypeObjectId == typeId); }
+
+			public FunctionBlock Block(string guid)
+			{
+				var block = Blocks.FirstOrDefault(b => b.ObjectId == Guid.Parse(guid));
+				if (block == null) throw new InvalidOperationException("A connection names the unknown function block " + guid);
+				return block;
+			}
+		}
+
+		/// <summary>A connection from an output of the source block to the target block.</summary>
+		private class Connection
+		{
+			public FunctionBlock Source;
+			public string Output;
+			public FunctionBlock Target;
 		}
 
 		private class Display : ILHMIDisplay { public string DisplayConfiguration { get; set; } }
@@ -204,9 +228,12 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Host
 			public ISignalTypeDescriptor GetTypeDescriptor() { return this; }
 		}
 
+		/// <summary>
+		/// A block's source objects are the blocks that its outputs are connected to; such a block
+		/// disconnects from its source with Disconnect.
+		/// </summary>
 		private class FunctionBlock : IFunctionBlock
 		{
-			public readonly List<IFunctionBlock> Sources = new List<IFunctionBlock>();
 			public List<SignalType> Outputs;
 			public FBType Type;
 			public POU Pou;
@@ -215,9 +242,9 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Host
 			public IFBTypeDescriptor TypeDescriptor { get { return Type; } }
 			public int InstanceNumber { get; set; }
 			public int ExecutionOrder { get; set; }
-			public bool IsConnected() { return Sources.Count > 0; }
-			public IFunctionBlock[] GetSourceObjects() { return Sources.ToArray(); }
-			public void Disconnect(IFunctionBlock target) { ((FunctionBlock)target).Sources.Remove(this); }
+			public bool IsConnected() { return Pou.Model.Connections.Any(c => c.Source == this); }
+			public IFunctionBlock[] GetSourceObjects() { return Pou.Model.Connections.Where(c => c.Source == this).Select(c => (IFunctionBlock)c.Target).Distinct().ToArray(); }
+			public void Disconnect(IFunctionBlock source) { Pou.Model.Connections.RemoveAll(c => c.Source == source && c.Target == this); }
 			public ISignal[] GetSignals(Direction direction) { return direction == Direction.Output ? Outputs.ToArray<ISignal>() : new ISignal[0]; }
 
 			/// <summary>Removes the block and its function object.</summary>
@@ -305,7 +332,7 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Host
 
 		public DeviceCommunication(string root) { _root = root; }
 
-		public string DeviceFolder(string address) { return Path.Combine(_root, address); }
+		private string DeviceFolder(string address) { return Path.Combine(_root, address); }
 		public bool IsOnline(string address, string protocol) { return Directory.Exists(DeviceFolder(address)); }
 
 		public string[] GetFiles(string address, string folder, string user, string password)

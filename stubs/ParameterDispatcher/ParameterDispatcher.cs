@@ -74,7 +74,6 @@ namespace ParameterDispatcher.ParameterReader.ParameterCache
 
 		public IPCMNavigatorStructureObject IedNso { get; private set; }
 		public Version IEDVersion { get; private set; }
-		public bool IsDisposed { get; private set; }
 
 		public IParameterTypeData[] GetParameters(IPCMNavigatorStructureObject nso)
 		{
@@ -106,7 +105,6 @@ namespace ParameterDispatcher.ParameterReader.ParameterCache
 		public void Dispose()
 		{
 			_byFunction = null;
-			IsDisposed = true;
 		}
 	}
 }

@@ -49,12 +49,14 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
         private const string DisplayFile = "LHMI/display.xml";
 
         /// <summary>
-        /// Copies the satellite SLD files of the device next to the IED's application design.
+        /// Copies the satellite SLD files of the device into the IED's SLD cache folder, which
+        /// PSTCacheManager removes with the IED.
         /// </summary>
         public List<string> ReadSatelliteSldFiles(IPCMNavigatorStructureObject nso, ref CommunicationHelper helper, string user, string password)
         {
             var files = new List<string>();
-            string folder = Path.GetDirectoryName(GetADFilePath(nso));
+            string folder = Path.Combine(Path.Combine(Path.Combine(Path.Combine(nso.Kernel.PCMDataLocation, "FIConPackImportedCID"), "REU615"), "SLD"), GetIed(nso).GuidValue.ToString());
+            Directory.CreateDirectory(folder);
             foreach (string deviceFile in helper.Communication.GetFiles(helper.Address, "SLD", user, password))
             {
                 string local = Path.Combine(folder, Path.GetFileName(deviceFile));

@@ -56,9 +56,16 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
             return info != null ? info.Code : string.Empty;
         }
 
+        /// <summary>
+        /// The IED's IEDVersion property; an IED without one (no order code) has its version kept
+        /// by the object type's application data version broker.
+        /// </summary>
         public static string GetExternalIedVersion(IPCMNavigatorStructureObject nso)
         {
-            return GetIed(nso).Dso.GetPropertyValue("IEDVersion").ToString();
+            var iedNso = GetIed(nso);
+            return iedNso.Dso.HasProperty("IEDVersion")
+                ? iedNso.Dso.GetPropertyValue("IEDVersion").ToString()
+                : ((Interfaces.IApplicationDataVersionBroker)iedNso.PCMObjectType).GetApplicationDataVersion(iedNso);
         }
 
         #endregion
@@ -113,11 +120,12 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
 
         public static bool GZipDecompress(string path, out string decompressedPath)
         {
-            decompressedPath = Path.Combine(Path.GetDirectoryName(path), Path.GetFileNameWithoutExtension(path));
+            // A new file of its own, so neither the chosen file nor another one is written over.
+            decompressedPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + "_" + Path.GetFileNameWithoutExtension(path));
             try
             {
                 using (var input = new GZipStream(File.OpenRead(path), CompressionMode.Decompress))
-                using (var output = File.Create(decompressedPath))
+                using (var output = new FileStream(decompressedPath, FileMode.CreateNew))
                 {
                     input.CopyTo(output);
                 }

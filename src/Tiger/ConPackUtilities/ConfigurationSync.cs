@@ -55,6 +55,16 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
             return changed;
         }
 
+        /// <summary>
+        /// After the IED's design changed: its design documents are unloaded and the host reloads
+        /// its type data.
+        /// </summary>
+        public static void ReloadTypeData(IPCMNavigatorStructureObject iedNso)
+        {
+            ((ObjectType.TigerObject)iedNso.PCMObjectType).Unload_ad_documents(iedNso);
+            ((IPCMConfigurationDataServer_v2)iedNso.Kernel.GetServiceTool("ConfigurationDataServer")).ReLoadTypeData(iedNso);
+        }
+
         public void StoreCDS(IPCMNavigatorStructureObject nso)
         {
             ((IPCMConfigurationDataServer_v2)nso.Kernel.GetServiceTool("ConfigurationDataServer")).Store(nso);
@@ -130,7 +140,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
 
     /// <summary>
     /// Cached files of an IED under the host's data location: its terminal device representation
-    /// and its last downloaded SLD.
+    /// and its last downloaded SLD; and its type data document in memory.
     /// </summary>
     public class PSTCacheManager
     {
@@ -150,6 +160,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
                 if (Directory.Exists(path)) Directory.Delete(path, true);
                 if (File.Exists(path + ".xml")) File.Delete(path + ".xml");
             }
+            new Caching.TypeDataDocCache { IedNso = _iedNso }.Clear();
         }
     }
 }

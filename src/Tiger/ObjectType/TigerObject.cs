@@ -1520,6 +1520,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectType
 
 
                 File.Copy(filePath, copyTo, true);
+                ConPackUtilities.ConPackUtilities.ReloadTypeData(e.Nso);
 
                 var actNs = e.Nso.Kernel.Navigator.GetStructure(DataStructureType.STATION);
                 var rootNso = actNs.GetRoot();
@@ -3537,6 +3538,15 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectType
 
         // Static, so all instances share the SCL temp folder list.
         private static List<string> l_SclDispTempFolders = new List<string>();
+
+        /// <summary>
+        /// The SCL temp folder list of this moment: a dispatcher records a folder it makes here,
+        /// so the next reload, unload or Dispose deletes it.
+        /// </summary>
+        internal static List<string> SclDispTempFolders
+        {
+            get { return l_SclDispTempFolders ?? (l_SclDispTempFolders = new List<string>()); }
+        }
 
         [AttributeUsage(AttributeTargets.Property)]
         internal class LocalizableCategoryAttribute : CategoryAttribute

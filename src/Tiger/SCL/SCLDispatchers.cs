@@ -15,18 +15,17 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.SCL
 {
     /// <summary>
     /// SCL type data of an IED: its type data document, loaded through the cache, written as a
-    /// CID file into a temp folder that is recorded in the list handed in.
+    /// CID file into a temp folder that is recorded in the object type's temp folder list of the
+    /// moment it is made; the list handed in may have been replaced by then.
     /// </summary>
     public class SCLTypeData : ISCLTypeData, IProgressReportingDispatcher
     {
         private readonly IPCMNavigatorStructureObject _nso;
-        private readonly List<string> _tempFolders;
         private readonly ITypeDataDocCache _typeDataDocCache;
 
         public SCLTypeData(IPCMNavigatorStructureObject nso, ref List<string> tempFolders, ITypeDataDocCache typeDataDocCache)
         {
             _nso = nso;
-            _tempFolders = tempFolders;
             _typeDataDocCache = typeDataDocCache;
         }
 
@@ -39,7 +38,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.SCL
         {
             string folder = Path.Combine(Path.GetTempPath(), "TigerSCL_" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
-            _tempFolders.Add(folder);
+            ObjectType.TigerObject.SclDispTempFolders.Add(folder);
             string file = Path.Combine(folder, _nso.GuidValue + ".cid");
             _typeDataDocCache.GetTypeDataDoc().Save(file);
             if (ProgressChanged != null) ProgressChanged(100);

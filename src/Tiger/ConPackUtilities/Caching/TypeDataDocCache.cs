@@ -13,11 +13,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Caching
 
     /// <summary>
     /// The type data document of each IED, loaded once from its application design after
-    /// PreprocessCall has patched the file.
+    /// PreprocessCall has patched the file, and again when the IED's design is another file.
     /// </summary>
     public class TypeDataDocCache : ITypeDataDocCache
     {
-        private static readonly Dictionary<Guid, XDocument> Documents = new Dictionary<Guid, XDocument>();
+        private static readonly Dictionary<Guid, KeyValuePair<string, XDocument>> Documents = new Dictionary<Guid, KeyValuePair<string, XDocument>>();
 
         public IPCMNavigatorStructureObject IedNso { get; set; }
         public Action<IPCMNavigatorStructureObject, string> PreprocessCall { get; set; }
@@ -26,15 +26,15 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Caching
         {
             lock (Documents)
             {
-                XDocument doc;
-                if (!Documents.TryGetValue(IedNso.GuidValue, out doc))
+                KeyValuePair<string, XDocument> cached;
+                string path = ConPackUtilities.GetADFilePath(IedNso);
+                if (!Documents.TryGetValue(IedNso.GuidValue, out cached) || cached.Key != path)
                 {
-                    string path = ConPackUtilities.GetADFilePath(IedNso);
                     if (PreprocessCall != null) PreprocessCall(IedNso, path);
-                    doc = XDocument.Load(path);
-                    Documents[IedNso.GuidValue] = doc;
+                    cached = new KeyValuePair<string, XDocument>(path, XDocument.Load(path));
+                    Documents[IedNso.GuidValue] = cached;
                 }
-                return doc;
+                return cached.Value;
             }
         }
 

@@ -1,6 +1,5 @@
 using System.IO;
 using DRAVEVIO.PCM.PCMInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
 
 namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Importer
 {
@@ -13,8 +12,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Importer
         {
             string adFile = ConPackUtilities.GetADFilePath(iedNso);
             File.Copy(fileName, adFile, true);
-            ((ObjectType.TigerObject)iedNso.PCMObjectType).Unload_ad_documents(iedNso);
-            ((IPCMConfigurationDataServer_v2)iedNso.Kernel.GetServiceTool("ConfigurationDataServer")).ReLoadTypeData(iedNso);
+            ConPackUtilities.ReloadTypeData(iedNso);
         }
     }
 }

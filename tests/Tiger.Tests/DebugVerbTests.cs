@@ -8,7 +8,10 @@ using System.Xml.Linq;
 using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
+using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
+using DRAVEVIO.PCM.PCMInterfaces.Communication;
 using DRAVEVIO.PCM.PCMInterfaces.Host;
+using DRAVEVIO.PCM.PCMInterfaces.Tools.CRW;
 using Xunit;
 
 namespace Tiger.Tests
@@ -17,9 +20,29 @@ namespace Tiger.Tests
     {
         private static readonly XNamespace Common = "commonSA.dravevio.com";
 
-        private static string Stored(TestHost host)
+        private static IPCMConfigurationDataServer_v2 Cds(TestHost host)
         {
-            return Path.Combine(host.Kernel.PCMDataLocation, "CDS", host.Ied.GuidValue + ".xml");
+            return (IPCMConfigurationDataServer_v2)host.Kernel.GetServiceTool("ConfigurationDataServer");
+        }
+
+        private static IFunctionBlock[] Blocks(TestHost host)
+        {
+            return Cds(host).GetRootIEDObject(host.Ied).Applications.SelectMany(a => a.Tasks).SelectMany(t => t.POUs).SelectMany(p => p.FunctionBlocks).ToArray();
+        }
+
+        private static string DesignFile(TestHost host)
+        {
+            return (string)host.Ied.Dso.GetPropertyValue("ADFilePath", "TIGER_CONF");
+        }
+
+        private static IPCMDeviceCommunication Device(TestHost host)
+        {
+            return (IPCMDeviceCommunication)host.Kernel.GetServiceTool("Communication");
+        }
+
+        private static string Address(TestHost host)
+        {
+            return (string)host.Ied.Dso.GetPropertyValue("IPAddress");
         }
 
         private static DialogResult? Answer(Form form, string file)
@@ -30,13 +53,24 @@ namespace Tiger.Tests
         }
 
         [Fact]
-        public void PopulateCdsStoresTheConfigurationOfTheTypeData()
+        public void PopulateCdsRebuildsTheConfigurationFromTheCurrentTypeDataAndStoresIt()
         {
             using (var host = new TestHost(debugMode: true))
             {
+                Assert.Equal(4, Blocks(host).Length);
+                string design = DesignFile(host);
+                string original = File.ReadAllText(design);
+                var changed = XDocument.Load(design);
+                changed.Descendants(Common + "FB").Single(fb => (string)fb.Attribute("name") == "PHPTOV2").Remove();
+                changed.Save(design);
+
                 host.Verb("Populate CDS").PerformClick(host.Ied);
-                var blocks = XDocument.Load(Stored(host)).Descendants(Common + "FB").Select(fb => (string)fb.Attribute("name"));
-                Assert.Equal(new[] { "PHPTOV1", "PHPTOV2", "CTSRCTF1", "LD0" }, blocks);
+                Assert.Equal(new[] { "PHPTOV1", "CTSRCTF1", "LD0" }, Blocks(host).Select(b => b.Name));
+
+                File.WriteAllText(design, original);
+                host.Broker<IPCMTransactionDispatcherBroker>().GetTransactionDispatcher(host.Ied);
+                Cds(host).ReLoadTypeData(host.Ied);
+                Assert.Equal(new[] { "PHPTOV1", "CTSRCTF1", "LD0" }, Blocks(host).Select(b => b.Name));
             }
         }
 
@@ -50,57 +84,64 @@ namespace Tiger.Tests
                 using (new DialogDriver(form => Answer(form, typeData)))
                     host.Verb("Add Type Data").PerformClick(host.Ied);
 
-                string design = (string)host.Ied.Dso.GetPropertyValue("ADFilePath", "TIGER_CONF");
                 string versionFolder = Path.Combine(TestHost.ConnPackRoot, "Application Designs", "6.1");
-                Assert.Equal(Path.Combine(versionFolder, host.Ied.GuidValue + "_Substation_newAD.xml"), design);
+                Assert.Equal(Path.Combine(versionFolder, host.Ied.GuidValue + "_Substation_newAD.xml"), DesignFile(host));
                 Assert.Equal(Path.Combine(versionFolder, host.Ied.GuidValue + "_Substation_newDevice.xml"), host.Ied.Dso.GetPropertyValue("DeviceFilePath", "TIGER_CONF"));
                 var station = host.Kernel.Navigator.GetStructure(DataStructureType.STATION);
                 Assert.Equal(DataStructureObjectType.IED61850SUBNETWORK, station.GetObject(host.Ied.GuidValue).GetParent().Dso.DataStructureObjectType);
                 Assert.Equal("3.0", host.Ied.Dso.GetPropertyValue("IEDVersion"));
-                var hardware = XDocument.Load(Stored(host)).Descendants(Common + "FB").Where(fb => ((string)fb.Attribute("name")).Contains("GGIO"));
-                Assert.Equal(new[] { "120", "1", "100", "110" }, hardware.Select(fb => (string)fb.Attribute("instance")));
+                Assert.Equal(new[] { 120, 1, 100, 110 }, Blocks(host).Where(b => b.Name.Contains("GGIO")).Select(b => b.InstanceNumber));
                 foreach (string file in Directory.GetFiles(TestHost.ConnPackRoot, host.Ied.GuidValue + "*", SearchOption.AllDirectories)) File.Delete(file);
             }
         }
 
         [Fact]
-        public void ADisplayConfigurationWrittenToTheDeviceReadsBackTheSame()
+        public void ADisplayConfigurationIsWrittenToTheDevice()
         {
             using (var host = new TestHost(debugMode: true))
             {
-                var cds = (IPCMConfigurationDataServer)host.Kernel.GetServiceTool("ConfigurationDataServer");
-                cds.GetRootIEDObject(host.Ied).LHMIDisplay.DisplayConfiguration = "<Display page=\"1\" />";
+                Cds(host).GetRootIEDObject(host.Ied).LHMIDisplay.DisplayConfiguration = "<Display page=\"1\" />";
                 host.Verb("GDE Write Test").PerformClick(host.Ied);
-                string written = Path.Combine(((DeviceCommunication)host.Kernel.GetServiceTool("Communication")).DeviceFolder("127.0.0.1"), "LHMI", "display.xml");
-                Assert.Equal("<Display page=\"1\" />", File.ReadAllText(written));
+                Assert.Equal("<Display page=\"1\" />", Encoding.UTF8.GetString(Device(host).ReadFile(Address(host), "LHMI/display.xml", "ADMINISTRATOR", "")));
+            }
+        }
 
-                string zipped = Path.Combine(host.Kernel.PCMDataLocation, "display.xml.gz");
+        [Fact]
+        public void TheChosenDisplayFileAndTheSldFilesOfTheDeviceBecomeTheDisplayConfiguration()
+        {
+            using (var host = new TestHost(debugMode: true))
+            {
+                Device(host).WriteFile(Address(host), "SLD/bay.sld", Encoding.UTF8.GetBytes("<Bay />"), "ADMINISTRATOR", "");
+                string zipped = Path.Combine(host.Kernel.PCMDataLocation, "display");
                 using (var gzip = new GZipStream(File.Create(zipped), CompressionMode.Compress))
-                    gzip.Write(File.ReadAllBytes(written), 0, (int)new FileInfo(written).Length);
-                cds.GetRootIEDObject(host.Ied).LHMIDisplay.DisplayConfiguration = null;
+                    gzip.Write(Encoding.UTF8.GetBytes("<Display />"), 0, 11);
+                byte[] chosen = File.ReadAllBytes(zipped);
                 using (var driver = new DialogDriver(form => Answer(form, zipped)))
                 {
                     host.Verb("GDE Read Test").PerformClick(host.Ied);
                     Assert.Empty(driver.Seen);
                 }
-                Assert.Equal("<Display page=\"1\" />", cds.GetRootIEDObject(host.Ied).LHMIDisplay.DisplayConfiguration);
+                Assert.Equal("<Display /><Bay />", Cds(host).GetRootIEDObject(host.Ied).LHMIDisplay.DisplayConfiguration);
+                Assert.Equal(chosen, File.ReadAllBytes(zipped));
             }
         }
 
         [Fact]
-        public void AFileThatIsNoGzipIsReportedAndReadAsItIs()
+        public void AFileThatIsNoGzipIsReportedAndReadAsItIsLeavingOtherFilesAlone()
         {
             using (var host = new TestHost(debugMode: true))
             {
                 string plain = Path.Combine(host.Kernel.PCMDataLocation, "display.gz");
+                string sibling = Path.Combine(host.Kernel.PCMDataLocation, "display");
                 File.WriteAllText(plain, "<Display />");
+                File.WriteAllText(sibling, "kept");
                 using (var driver = new DialogDriver(form => Answer(form, plain)))
                 {
                     host.Verb("GDE Read Test").PerformClick(host.Ied);
                     Assert.Single(driver.Seen);
                 }
-                var cds = (IPCMConfigurationDataServer)host.Kernel.GetServiceTool("ConfigurationDataServer");
-                Assert.Equal("<Display />", cds.GetRootIEDObject(host.Ied).LHMIDisplay.DisplayConfiguration);
+                Assert.Equal("<Display />", Cds(host).GetRootIEDObject(host.Ied).LHMIDisplay.DisplayConfiguration);
+                Assert.Equal("kept", File.ReadAllText(sibling));
             }
         }
 

@@ -1,8 +1,13 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+using System.Xml.Linq;
 using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.PCMInterfaces;
+using DRAVEVIO.PCM.PCMInterfaces.Communication;
+using DRAVEVIO.PCM.PCMInterfaces.Connectivity;
 using DRAVEVIO.PCM.PCMInterfaces.Host;
 using Xunit;
 
@@ -38,48 +43,62 @@ namespace Tiger.Tests
         }
 
         [Fact]
-        public void ASourceParameterChangeReachesItsTargetOnce()
+        public void ASourceParameterChangeReachesItsTargetOnceWhileTheProjectIsOpen()
         {
             using (var host = new TestHost())
             {
+                var pads = (ParameterDataServer)host.Kernel.GetServiceTool("ParameterDataServer");
+                int targetChanges = 0;
+                // Subscribed before the object type, so a change that goes round the linked pair is stopped here.
+                pads.editedParameterChanged += (name, nso, oldValue, newValue, user, computer) =>
+                {
+                    if (name == "PHPTOV2.StrVal" && ++targetChanges > 1) throw new InvalidOperationException("The change went round the linked parameters.");
+                };
                 var project = (HostProjectDataServer)host.Kernel.ProjectDataServer;
                 project.Open("Project");
                 Cds(host).Resync(new HostTool("ICM"), host.Ied.GuidValue);
-                var pads = (ParameterDataServer)host.Kernel.GetServiceTool("ParameterDataServer");
-                int targetChanges = 0;
-                pads.editedParameterChanged += (name, nso, oldValue, newValue, user, computer) => targetChanges += name == "PHPTOV2.StrVal" ? 1 : 0;
                 var source = host.Ied.GetAllNodesOnObject().Single(f => f.Caption == "PHPTOV1");
+                Func<string, object> change = value =>
+                {
+                    targetChanges = 0;
+                    pads.GetEditedParameter(source, "PHPTOV1.StrVal", true).SetValue(value);
+                    return pads.GetEditedParameter(host.Ied, "PHPTOV2.StrVal", true).GetValue();
+                };
 
-                pads.GetEditedParameter(source, "PHPTOV1.StrVal", true).SetValue("1.3");
-
-                Assert.Equal("1.3", pads.GetEditedParameter(host.Ied, "PHPTOV2.StrVal", true).GetValue());
+                Assert.Equal("1.3", change("1.3"));
                 Assert.Equal(1, targetChanges);
+                Assert.Equal("1.35", change("1.35"));
                 project.Close();
-                pads.GetEditedParameter(source, "PHPTOV1.StrVal", true).SetValue("1.4");
-                Assert.Equal("1.3", pads.GetEditedParameter(host.Ied, "PHPTOV2.StrVal", true).GetValue());
+                Assert.Equal("1.35", change("1.4"));
+                project.Open("Project");
+                Assert.Equal("1.5", change("1.5"));
             }
         }
 
         [Fact]
-        public void DeletingTheIedRemovesItsCacheFiles()
+        public void DeletingTheIedRemovesItsDownloadedSldFilesAndItsCachedTypeData()
         {
-            using (var host = new TestHost())
+            using (var host = new TestHost(debugMode: true))
             {
-                var other = host.Substation.CreateObject(host.Bay, "REU615", Guid.NewGuid(), "IED2");
-                string cache = Path.Combine(host.Kernel.PCMDataLocation, "FIConPackImportedCID", "REU615");
-                foreach (var ied in new[] { host.Ied, other })
-                {
-                    Directory.CreateDirectory(Path.Combine(cache, "TerminalDevice", ied.GuidValue.ToString()));
-                    Directory.CreateDirectory(Path.Combine(cache, "SLD"));
-                    File.WriteAllText(Path.Combine(cache, "SLD", ied.GuidValue + ".xml"), "<SLD/>");
-                }
+                host.Broker<ISCLTypeDataBroker>().GetSCLTypeData(host.Ied).GetTypeDataFile();
+                var device = (IPCMDeviceCommunication)host.Kernel.GetServiceTool("Communication");
+                device.WriteFile((string)host.Ied.Dso.GetPropertyValue("IPAddress"), "SLD/bay.sld", Encoding.UTF8.GetBytes("<Bay/>"), "ADMINISTRATOR", "");
+                using (new DialogDriver(form => DialogResult.Cancel))
+                    host.Verb("GDE Read Test").PerformClick(host.Ied);
+                string sld = Path.Combine(host.Kernel.PCMDataLocation, "FIConPackImportedCID", "REU615", "SLD", host.Ied.GuidValue.ToString());
+                Assert.True(File.Exists(Path.Combine(sld, "bay.sld")));
+                string adFile = (string)host.Ied.Dso.GetPropertyValue("ADFilePath", "TIGER_CONF");
+                var changed = XDocument.Load(adFile);
+                changed.Root.SetAttributeValue("version", "changed");
+                changed.Save(adFile);
 
                 host.Substation.DeleteObject(host.Ied);
 
-                Assert.False(Directory.Exists(Path.Combine(cache, "TerminalDevice", host.Ied.GuidValue.ToString())));
-                Assert.False(File.Exists(Path.Combine(cache, "SLD", host.Ied.GuidValue + ".xml")));
-                Assert.True(Directory.Exists(Path.Combine(cache, "TerminalDevice", other.GuidValue.ToString())));
-                Assert.True(File.Exists(Path.Combine(cache, "SLD", other.GuidValue + ".xml")));
+                Assert.False(Directory.Exists(sld));
+                var again = host.Substation.CreateObject(host.Bay, "REU615", host.Ied.GuidValue, "IED1");
+                again.Dso.SetPropertyValue("OrderCode", TestHost.OrderCode61);
+                string reloaded = host.Broker<ISCLTypeDataBroker>().GetSCLTypeData(again).GetTypeDataFile();
+                Assert.Equal("changed", (string)XDocument.Load(reloaded).Root.Attribute("version"));
             }
         }
 

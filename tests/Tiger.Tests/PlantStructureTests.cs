@@ -1,11 +1,13 @@
 using System;
 using System.ComponentModel;
 using System.Linq;
+using System.Windows.Forms;
 using DRAVEVIO.PCM.Data;
 using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Host;
 using DRAVEVIO.PCM.Utility.Logging;
+using ParameterDispatcher.ParameterReader;
 using ParameterDispatcher.ParameterReader.TypedataFixes;
 using Xunit;
 
@@ -29,22 +31,18 @@ namespace Tiger.Tests
         }
 
         [Fact]
-        public void PropertiesPadShowsTheDescriptorDefaultsAndOnlyTheRevisionOfTheIedType()
+        public void OnlyTheRevisionPropertyOfTheIedTypeIsBrowsable()
         {
             using (var host = new TestHost())
             {
-                var handler = host.Broker<IPCMObjectType_v2>().GetProperties(host.Ied);
-                var properties = TypeDescriptor.GetProperties(handler);
-                Assert.Equal("REU615", properties["IEDType"].GetValue(handler));
-                Assert.Equal("6.1", properties["RevisionTiger"].GetValue(handler));
-                Assert.Equal("Order Code", properties["OrderCode"].Category);
-
                 host.Ied.Dso.CreatePropertySpec(new PropertySpec("RevisionREU615", typeof(string)));
                 host.Ied.Dso.CreatePropertySpec(new PropertySpec("RevisionREU620", typeof(string)));
                 host.Broker<IPropertyDescriptorBroker>().InitializePropertyAttributes(host.Ied.Dso, host.Tiger);
                 var specs = ((PropertyBag)host.Ied.Dso.GetPropertyTable()).Properties;
                 Assert.Contains(BrowsableAttribute.Yes, specs.Single(p => p.Name == "RevisionREU615").Attributes);
                 Assert.Contains(BrowsableAttribute.No, specs.Single(p => p.Name == "RevisionREU620").Attributes);
+                Assert.Contains(BrowsableAttribute.No, specs.Single(p => p.Name == "RevisionTiger").Attributes);
+                Assert.Contains(BrowsableAttribute.Yes, specs.Single(p => p.Name == "OrderCode").Attributes);
             }
         }
 
@@ -61,18 +59,25 @@ namespace Tiger.Tests
             }
         }
 
+        /// <summary>
+        /// The version the parameter fixes are made for: from the order code, else the IED's
+        /// IEDVersion, else the version the object type keeps for the IED's design (COM600); the
+        /// provider reports where none of them gives a version.
+        /// </summary>
         [Theory]
-        [InlineData(TestHost.OrderCode61, false)]
-        [InlineData(null, false)]
-        [InlineData("", true)]
-        public void ParameterFixesTakeTheIedVersionFromTheOrderCodeElseTheExternalVersion(string orderCode, bool fails)
+        [InlineData("PCM600", TestHost.OrderCode61, null, false)]
+        [InlineData("PCM600", "", "6.0", false)]
+        [InlineData("COM600", "", null, false)]
+        [InlineData("PCM600", "", null, true)]
+        public void ParameterFixesFindTheIedVersion(string productFamily, string orderCode, string iedVersion, bool fails)
         {
-            using (var host = new TestHost(orderCode: orderCode ?? ""))
+            using (var host = new TestHost(productFamily, orderCode: orderCode))
             {
-                if (orderCode == null)
-                {
-                    host.Ied.Dso.CreatePropertySpec(new PropertySpec("IEDVersion", typeof(string), "6.0"));
-                }
+                if (iedVersion != null)
+                    host.Ied.Dso.CreatePropertySpec(new PropertySpec("IEDVersion", typeof(string), iedVersion));
+                if (productFamily == "COM600")
+                    using (new DialogDriver(form => DialogResult.OK))
+                        host.Broker<IResourceManagerProvider>().GetApplicationDesignResources(host.Ied);
                 int before = PCMToolMessage.Log.Count;
                 host.Broker<IParameterTypedataFixesProviderBroker>().GetParameterTypedataFixesProvider(host.Ied);
                 Assert.Equal(fails, PCMToolMessage.Log.Skip(before).Any(line => line.Contains("Failed to determine the IED version")));

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using System.Xml;
 using System.Xml.Linq;
 using DRAVEVIO.PCM.PCMInterfaces;
+using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Connectivity;
 using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
 using DRAVEVIO.PCM.PCMInterfaces.Host;
@@ -47,11 +48,16 @@ namespace Tiger.Tests
                 var afterOther = Document(host);
                 Assert.NotSame(afterTransaction, afterOther);
 
+                var scl = host.Broker<ISCLTypeDataBroker>();
+                scl.GetSCLTypeData(host.Ied).GetTypeDataFile();
                 string moved = Path.Combine(host.Kernel.PCMDataLocation, "moved", "design.xml");
                 Directory.CreateDirectory(Path.GetDirectoryName(moved));
-                File.Copy(DesignFile(host), moved);
+                var design = XDocument.Load(DesignFile(host));
+                design.Root.SetAttributeValue("version", "moved");
+                design.Save(moved);
                 host.Ied.Dso.SetPropertyValue("ADFilePath", "TIGER_CONF", moved);
                 Assert.NotSame(afterOther, Document(host));
+                Assert.Equal("moved", (string)XDocument.Load(scl.GetSCLTypeData(host.Ied).GetTypeDataFile()).Root.Attribute("version"));
             }
         }
 
@@ -60,12 +66,6 @@ namespace Tiger.Tests
         {
             using (var host = new TestHost(orderCode: "HBUBAEAEANC1BNN1XG"))
             {
-                string stored = Path.Combine(host.Kernel.PCMDataLocation, "CDS", host.Ied.GuidValue + ".xml");
-                Directory.CreateDirectory(Path.GetDirectoryName(stored));
-                var application = XDocument.Load(Path.Combine(TestHost.ConnPackRoot, "Application Designs", "6.0", "ApplicationDesign.xml")).Descendants(Common + "Application").Single();
-                foreach (var fb in application.Descendants(Common + "FB")) fb.SetAttributeValue("outputs", "");
-                application.Save(stored);
-
                 Document(host);
 
                 Assert.Equal("Missing", host.Ied.Dso.GetPropertyValue("LD0.LDEV1.HzAdpFail.stVal", "TIGER_CONF"));
@@ -106,6 +106,9 @@ namespace Tiger.Tests
                 ((HostProjectDataServer)host.Kernel.ProjectDataServer).Open("Project");
                 ((ConfigurationDataServer)host.Kernel.GetServiceTool("ConfigurationDataServer")).Resync(new HostTool("ACTMain"), host.Ied.GuidValue);
                 var pads = (ParameterDataServer)host.Kernel.GetServiceTool("ParameterDataServer");
+                var cds = (IPCMConfigurationDataServer)host.Kernel.GetServiceTool("ConfigurationDataServer");
+                Func<bool> connected = () => cds.GetRootIEDObject(host.Ied).Applications[0].Tasks.SelectMany(t => t.POUs).SelectMany(p => p.FunctionBlocks).Any(b => b.IsConnected());
+                Assert.True(connected());
                 var faulty = host.Ied.GetAllNodesOnObject().Single(f => f.Caption == "CTSRCTF1");
                 pads.GetEditedParameter(faulty, "CTSRCTF1.MinOpCur", true).SetValue("0.1");
 
@@ -117,21 +120,26 @@ namespace Tiger.Tests
                 Assert.Equal("0.1", pads.GetEditedParameter(repaired, "CTSRCTF1.MinOpCur", true).GetValue());
                 Assert.Equal("5.1.3", host.Ied.Dso.GetPropertyValue("ConPackBuild"));
                 Assert.Contains(PCMToolMessage.Log, line => line.Contains("CDS type data of IED1 fixed"));
+                Assert.False(connected());
                 Assert.False(host.Verb("Fix CDS Type Data").Visible);
             }
         }
 
         [Fact]
-        public void SclTypeDataTempFoldersAreRemovedWhenATransactionStarts()
+        public void SclTypeDataTempFoldersAreRemovedWhenATransactionStartsOrTheObjectTypeIsDisposed()
         {
             using (var host = new TestHost())
             {
-                string file = host.Broker<ISCLTypeDataBroker>().GetSCLTypeData(host.Ied).GetTypeDataFile();
+                var sclTypeData = host.Broker<ISCLTypeDataBroker>().GetSCLTypeData(host.Ied);
+                string file = sclTypeData.GetTypeDataFile();
                 Assert.Equal("ApplicationDesign", XDocument.Load(file).Root.Name.LocalName);
 
                 host.Broker<IPCMTransactionDispatcherBroker>().GetTransactionDispatcher(host.Ied);
-
                 Assert.False(Directory.Exists(Path.GetDirectoryName(file)));
+
+                string afterTransaction = sclTypeData.GetTypeDataFile();
+                ((IDisposable)host.Tiger).Dispose();
+                Assert.False(Directory.Exists(Path.GetDirectoryName(afterTransaction)));
             }
         }
     }

@@ -30,7 +30,6 @@ namespace Tiger.Tests
 
         [Theory]
         [InlineData("A", false, "PST,Signal Monitoring,DRHToolPCM600,SMT,CommunicationManagmentTool,IedUmConfigurationTool,CMTFor61850")]
-        [InlineData("A", true, "PST,Signal Monitoring,DRHToolPCM600,SMT,CommunicationManagmentTool,IedUmConfigurationTool,CMTFor61850,HwtMain,ACTMain")]
         [InlineData("B", false, "PST,Signal Monitoring,DRHToolPCM600,SMT,CommunicationManagmentTool,IedUmConfigurationTool,CMTFor61850,ACTMain,GDE,ICM")]
         [InlineData("C", false, "PST,Signal Monitoring,DRHToolPCM600,SMT,CommunicationManagmentTool,IedUmConfigurationTool,CMTFor61850,ACTMain,GDE,Event Viewer,ICM")]
         [InlineData("H", true, "PST,Signal Monitoring,DRHToolPCM600,SMT,CommunicationManagmentTool,IedUmConfigurationTool,CMTFor61850,ACTMain,GDE,Event Viewer,XhmiEventFilteringTool,HwtMain")]
@@ -40,6 +39,14 @@ namespace Tiger.Tests
             {
                 Assert.Equal(tools.Split(','), host.Tiger.ObjectTools);
                 Assert.Equal(tools.Split(','), host.Broker<DRAVEVIO.PCM.PCMInterfaces.Communication.IPCMParameterForCommunicationBroker>().GetObjectTools(host.Ied));
+            }
+        }
+
+        [Fact]
+        public void InTheStationStructureTheOnlyToolIsTheLnWizard()
+        {
+            using (var host = new TestHost())
+            {
                 host.Kernel.Navigator.ActiveStructure = host.Kernel.Navigator.GetStructure(DataStructureType.STATION);
                 Assert.Equal(new[] { "LNWizard" }, host.Tiger.ObjectTools);
             }

@@ -3,9 +3,13 @@ using System.Diagnostics;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
+using System.Xml.Linq;
 using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.PCMInterfaces;
+using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Communication;
+using DRAVEVIO.PCM.PCMInterfaces.Connectivity;
+using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
 using DRAVEVIO.PCM.PCMInterfaces.Host;
 using Xunit;
 
@@ -24,6 +28,12 @@ namespace Tiger.Tests
         private static bool InSubstation(TestHost host, IPCMNavigatorStructureObject ied)
         {
             return host.Substation.GetObject(ied.GuidValue) != null;
+        }
+
+        /// <summary>The ConnPack version of the design that the IED's SCL type data is made of.</summary>
+        private static string SclTypeDataVersion(TestHost host)
+        {
+            return (string)XDocument.Load(host.Broker<ISCLTypeDataBroker>().GetSCLTypeData(host.Ied).GetTypeDataFile()).Root.Attribute("version");
         }
 
         private static int Open(string formType)
@@ -124,11 +134,17 @@ namespace Tiger.Tests
         {
             using (var host = new TestHost(orderCode: "HBUBAEAEANC1BNN1XC"))
             {
+                var cds = (IPCMConfigurationDataServer)host.Kernel.GetServiceTool("ConfigurationDataServer");
+                var model = cds.GetRootIEDObject(host.Ied);
+                Assert.Equal("4.0", SclTypeDataVersion(host));
+
                 using (new DialogDriver(form => DialogResult.OK))
                     host.Verb("Update IED...").PerformClick(host.Ied);
                 Assert.Equal(TestHost.OrderCode61, host.Ied.Dso.GetPropertyValue("OrderCode"));
                 Assert.Equal("6.1", host.Ied.Dso.GetPropertyValue("IEDVersion"));
-                Assert.Contains("Load Profile Records...", host.Tiger.GetVerbs(host.Ied).Select(v => v.Caption));
+                Assert.Equal("6.1", SclTypeDataVersion(host));
+                Assert.Equal("6.1", host.Broker<IPCMCDSTypeDataBroker>().GetCDSTypeData(host.Ied).TypeDataDocument.DocumentElement.GetAttribute("version"));
+                Assert.NotSame(model, cds.GetRootIEDObject(host.Ied));
             }
         }
 

@@ -7,8 +7,8 @@ using DRAVEVIO.PCM.PCMInterfaces;
 namespace DRAVEVIO.FI.FaultRecordTool
 {
     /// <summary>
-    /// Fault record window of one IED: the fault records that the IED holds, each "time;function;reason",
-    /// the function named in the language of the IED's configuration.
+    /// Fault record window of one IED: the fault records that the IED holds, each
+    /// "time;function;reason", the function named in the language of the IED's configuration.
     /// </summary>
     public class faultForm1 : Form
     {

@@ -55,7 +55,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
         public List<string> ReadSatelliteSldFiles(IPCMNavigatorStructureObject nso, ref CommunicationHelper helper, string user, string password)
         {
             var files = new List<string>();
-            string folder = Path.Combine(Path.Combine(Path.Combine(Path.Combine(nso.Kernel.PCMDataLocation, "FIConPackImportedCID"), "REU615"), "SLD"), GetIed(nso).GuidValue.ToString());
+            string folder = PSTCacheManager.CachePath(GetIed(nso), "SLD");
             Directory.CreateDirectory(folder);
             foreach (string deviceFile in helper.Communication.GetFiles(helper.Address, "SLD", user, password))
             {

@@ -151,12 +151,19 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
             _iedNso = iedNso;
         }
 
+        /// <summary>
+        /// The IED's path in one of the caches ("TerminalDevice", "SLD").
+        /// </summary>
+        internal static string CachePath(IPCMNavigatorStructureObject iedNso, string cache)
+        {
+            return Path.Combine(Path.Combine(Path.Combine(Path.Combine(iedNso.Kernel.PCMDataLocation, "FIConPackImportedCID"), "REU615"), cache), iedNso.GuidValue.ToString());
+        }
+
         public void RemoveCacheFiles()
         {
-            string cache = Path.Combine(Path.Combine(_iedNso.Kernel.PCMDataLocation, "FIConPackImportedCID"), "REU615");
             foreach (string folder in new[] { "TerminalDevice", "SLD" })
             {
-                string path = Path.Combine(Path.Combine(cache, folder), _iedNso.GuidValue.ToString());
+                string path = CachePath(_iedNso, folder);
                 if (Directory.Exists(path)) Directory.Delete(path, true);
                 if (File.Exists(path + ".xml")) File.Delete(path + ".xml");
             }

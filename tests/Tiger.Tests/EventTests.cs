@@ -43,7 +43,7 @@ namespace Tiger.Tests
         }
 
         [Fact]
-        public void ASourceParameterChangeReachesItsTargetOnceWhileTheProjectIsOpen()
+        public void ASourceParameterChangeReachesItsTargetsOnceWhileTheProjectIsOpen()
         {
             using (var host = new TestHost())
             {
@@ -53,10 +53,18 @@ namespace Tiger.Tests
                 pads.editedParameterChanged += (name, nso, oldValue, newValue, user, computer) =>
                 {
                     if (name == "PHPTOV2.StrVal" && ++targetChanges > 1) throw new InvalidOperationException("The change went round the linked parameters.");
+                    // Another tool refuses this value for the target.
+                    if (name == "PHPTOV2.StrVal" && "refused".Equals(newValue)) throw new ArgumentException("refused");
                 };
                 var project = (HostProjectDataServer)host.Kernel.ProjectDataServer;
                 project.Open("Project");
                 Cds(host).Resync(new HostTool("ICM"), host.Ied.GuidValue);
+                // The first target of PHPTOV1.StrVal is not in the IED.
+                string adFile = (string)host.Ied.Dso.GetPropertyValue("ADFilePath", "TIGER_CONF");
+                var design = XDocument.Load(adFile);
+                XNamespace common = "commonSA.dravevio.com";
+                design.Root.Descendants(common + "Link").First().AddBeforeSelf(new XElement(common + "Link", new XAttribute("source", "PHPTOV1.StrVal"), new XAttribute("target", "PHPTOV1.Removed")));
+                design.Save(adFile);
                 var source = host.Ied.GetAllNodesOnObject().Single(f => f.Caption == "PHPTOV1");
                 Func<string, object> change = value =>
                 {
@@ -68,8 +76,10 @@ namespace Tiger.Tests
                 Assert.Equal("1.3", change("1.3"));
                 Assert.Equal(1, targetChanges);
                 Assert.Equal("1.35", change("1.35"));
+                change("refused");
+                Assert.Equal("1.36", change("1.36"));
                 project.Close();
-                Assert.Equal("1.35", change("1.4"));
+                Assert.Equal("1.36", change("1.4"));
                 project.Open("Project");
                 Assert.Equal("1.5", change("1.5"));
             }

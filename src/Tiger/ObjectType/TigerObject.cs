@@ -1340,28 +1340,32 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectType
                     // re-enter this handler for the same change. It is subscribed again after the
                     // loop.
                     pads.editedParameterChanged -= paDS_editedParameterChanged;
-                    // The search for each target starts at the changed object's parent.
-                    IPCMNavigatorStructureObject nextParentIednso = nso.GetParent();
-
-                    foreach (string targetNativeName in sourceSignals[nativeName])
+                    try
                     {
-                        
-                        IEditedParameter ped = null;
-                        // Walks up the tree until the target parameter is found or a Bay or
-                        // IEDGroup is reached, so lookup stays inside the IED.
-                        while (ped == null && nextParentIednso.Dso.DataStructureObjectType != DataStructureObjectType.BAY &&
-                               nextParentIednso.Dso.DataStructureObjectType != DataStructureObjectType.IEDGROUP)
+                        foreach (string targetNativeName in sourceSignals[nativeName])
                         {
-                            ped = pads.GetEditedParameter(nextParentIednso, targetNativeName, true);
-                            if (ped == null)
-                                nextParentIednso = nextParentIednso.GetParent();
-                        }
-                        if (ped != null)
-                        {
-                            ped.SetValue(newValue);
+                            // The search for each target starts at the changed object's parent.
+                            IPCMNavigatorStructureObject nextParentIednso = nso.GetParent();
+                            IEditedParameter ped = null;
+                            // Walks up the tree until the target parameter is found or a Bay or
+                            // IEDGroup is reached, so lookup stays inside the IED.
+                            while (ped == null && nextParentIednso.Dso.DataStructureObjectType != DataStructureObjectType.BAY &&
+                                   nextParentIednso.Dso.DataStructureObjectType != DataStructureObjectType.IEDGROUP)
+                            {
+                                ped = pads.GetEditedParameter(nextParentIednso, targetNativeName, true);
+                                if (ped == null)
+                                    nextParentIednso = nextParentIednso.GetParent();
+                            }
+                            if (ped != null)
+                            {
+                                ped.SetValue(newValue);
+                            }
                         }
                     }
-                    pads.editedParameterChanged += paDS_editedParameterChanged;
+                    finally
+                    {
+                        pads.editedParameterChanged += paDS_editedParameterChanged;
+                    }
                 }
             }
             catch

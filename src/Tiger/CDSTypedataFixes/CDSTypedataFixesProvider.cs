@@ -336,7 +336,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CDSTypedataFixes
             if (!TryTypeDataLoading(iedNso, true))
             {
                 new PCMToolMessage("Cannot fix the problem with the utility", Category.Exception, string.Empty, iedNso.Caption);
-                return;
+                throw new Exception("Could not load typedata");
             }
             progressBar.UpdateProgress(70);
 

@@ -190,9 +190,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger
 
         private string _askIEDVersionFromUser(IPCMNavigatorStructureObject nso)
         {
-            var dlg = new AppDesignSelection(nso);
-            dlg.ShowDialog();
-            return dlg.GetSelectedApplicationDesign();
+            using (var dlg = new AppDesignSelection(nso))
+            {
+                dlg.ShowDialog();
+                return dlg.GetSelectedApplicationDesign();
+            }
         }
 
         private bool _isSCLImport(IPCMNavigatorStructureObject nso)

@@ -2587,6 +2587,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectType
             }
 
             var reg = rk != null ? (string)rk.GetValue("DocumentPath") : null;
+            if (rk != null)
+                rk.Close();
             // A DocumentPath registry value that points to an existing folder overrides the
             // localised folder with its English IEC documents.
             if (reg != null && Directory.Exists(reg))
@@ -3005,6 +3007,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectType
                     new PCMToolMessage(string.Format("Could not fetch string {0} from resource file", name),
                                         Category.Debug, "GetString", iedNso != null ? iedNso.Caption : Caption);
                 }
+                finally
+                {
+                    rm.ReleaseAllResources();
+                }
             }
             return name;
         }
@@ -3320,16 +3326,16 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectType
             {
                 try
                 {
-                    ResourceReader resourceReader;
-                    resourceReader = new ResourceReader(Path.Combine(resourceFileLocation, "ad.resources"));
-                    IDictionaryEnumerator enumerator = resourceReader.GetEnumerator();
-                    while (enumerator.MoveNext())
+                    using (ResourceReader resourceReader = new ResourceReader(Path.Combine(resourceFileLocation, "ad.resources")))
                     {
-                        // When a key repeats, the first value read is kept.
-                        if (!returnHashTable.Contains(enumerator.Key))
-                            returnHashTable.Add(enumerator.Key, enumerator.Value);
+                        IDictionaryEnumerator enumerator = resourceReader.GetEnumerator();
+                        while (enumerator.MoveNext())
+                        {
+                            // When a key repeats, the first value read is kept.
+                            if (!returnHashTable.Contains(enumerator.Key))
+                                returnHashTable.Add(enumerator.Key, enumerator.Value);
+                        }
                     }
-                    resourceReader.Close();
                 }
                 catch (Exception exp)
                 {

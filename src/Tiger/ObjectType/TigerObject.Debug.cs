@@ -10,7 +10,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectType
         /// <summary>
         /// Populates the IED's configuration data from its type data and stores it.
         /// </summary>
-        private void debugger_Click(object sender, PCMVerbEventArgs e)
+        private void populateCds_Click(object sender, PCMVerbEventArgs e)
         {
             try
             {

@@ -311,9 +311,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectType
             if (!pcmFrameSelected)
             {
 
-                PCMVerb showObj = new PCMVerb(ResourceMngr.GetString("wizardname"));
-                showObj.Click += new PCMVerbEventHandler(wizard_Click);
-                verbs.Add(showObj);
+                PCMVerb wizardVerb = new PCMVerb(ResourceMngr.GetString("wizardname"));
+                wizardVerb.Click += new PCMVerbEventHandler(wizard_Click);
+                verbs.Add(wizardVerb);
             }
             #endregion
 
@@ -382,32 +382,32 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectType
                 if (pcmFrameSelected)
                 {
 
-                    PCMVerb showObj2 = new PCMVerb(ResourceMngr.GetString("wizardname"));
-                    showObj2.Click += new PCMVerbEventHandler(wizard_Click);
-                    verbs.Add(showObj2);
+                    PCMVerb wizardVerb = new PCMVerb(ResourceMngr.GetString("wizardname"));
+                    wizardVerb.Click += new PCMVerbEventHandler(wizard_Click);
+                    verbs.Add(wizardVerb);
                 }
                 #endregion
 
-                PCMVerb showObj3 = new PCMVerb("Populate CDS");
-                showObj3.Click += new PCMVerbEventHandler(debugger_Click);
-                verbs.Add(showObj3);
+                PCMVerb populateCdsVerb = new PCMVerb("Populate CDS");
+                populateCdsVerb.Click += new PCMVerbEventHandler(populateCds_Click);
+                verbs.Add(populateCdsVerb);
 
-                PCMVerb showObj4 = new PCMVerb("GDE Read Test");
-                showObj4.Click += new PCMVerbEventHandler(gde_debugger_Click);
-                verbs.Add(showObj4);
+                PCMVerb gdeReadTestVerb = new PCMVerb("GDE Read Test");
+                gdeReadTestVerb.Click += new PCMVerbEventHandler(gdeReadTest_Click);
+                verbs.Add(gdeReadTestVerb);
 
-                PCMVerb showObj5 = new PCMVerb("GDE Write Test");
-                showObj5.Click += new PCMVerbEventHandler(gde_debugger2_Click);
-                verbs.Add(showObj5);
+                PCMVerb gdeWriteTestVerb = new PCMVerb("GDE Write Test");
+                gdeWriteTestVerb.Click += new PCMVerbEventHandler(gdeWriteTest_Click);
+                verbs.Add(gdeWriteTestVerb);
 
-                PCMVerb pref_layout_saver = new PCMVerb("Load ACT layout..");
-                pref_layout_saver.Click += new PCMVerbEventHandler(act_layout_load_Click);
-                verbs.Add(pref_layout_saver);
+                PCMVerb actLayoutLoader = new PCMVerb("Load ACT layout..");
+                actLayoutLoader.Click += new PCMVerbEventHandler(act_layout_load_Click);
+                verbs.Add(actLayoutLoader);
 
 
-                PCMVerb pref_layout_loader = new PCMVerb("Save ACT layout..");
-                pref_layout_loader.Click += new PCMVerbEventHandler(act_layout_save_Click);
-                verbs.Add(pref_layout_loader);
+                PCMVerb actLayoutSaver = new PCMVerb("Save ACT layout..");
+                actLayoutSaver.Click += new PCMVerbEventHandler(act_layout_save_Click);
+                verbs.Add(actLayoutSaver);
             }
 
 			return verbs;
@@ -512,9 +512,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectType
                 // assembly folder.
                 if (String.IsNullOrEmpty(GetType().Assembly.Location)) return null;
                 string objLocation = System.IO.Path.GetDirectoryName(GetType().Assembly.Location);
-                DirectoryInfo fFI = Directory.GetParent(objLocation).Parent;
-                if (fFI != null)
-                    return Image.FromFile(System.IO.Path.Combine(fFI.FullName, "Tiger.ico"));
+                DirectoryInfo conPackRoot = Directory.GetParent(objLocation).Parent;
+                if (conPackRoot != null)
+                    return Image.FromFile(System.IO.Path.Combine(conPackRoot.FullName, "Tiger.ico"));
                 return null;
 			}
 
@@ -531,13 +531,13 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectType
                 // In the station structure the only accepted parent is the IEC 61850 subnetwork;
                 // in the substation structure Bay and IEDGroup are accepted. Other structures
                 // return null.
-                DataStructureObjectType[] parentNSO71 = { DataStructureObjectType.IED61850SUBNETWORK };
-                return parentNSO71;
+                DataStructureObjectType[] parentTypes = { DataStructureObjectType.IED61850SUBNETWORK };
+                return parentTypes;
             }
             else if (dst.Equals(DataStructureType.SUBSTATION))
             {
-                DataStructureObjectType[] parentNSO71 = { DataStructureObjectType.BAY, DataStructureObjectType.IEDGROUP };
-                return parentNSO71;
+                DataStructureObjectType[] parentTypes = { DataStructureObjectType.BAY, DataStructureObjectType.IEDGROUP };
+                return parentTypes;
             }
             else
             {
@@ -716,7 +716,6 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectType
 
             try
             {
-                string[] foo;
                 OrderCodeVersionInfo ocvInfo;
                 string objTools = null;
                 
@@ -768,9 +767,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectType
                 
                 }
                 // Names are split on ',', so no tool name may contain a comma.
-                foo = objTools.Split(',');
-                
-                return foo;
+                return objTools.Split(',');
 
             }
             catch
@@ -817,10 +814,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectType
             {
                 // Gets the location of the object type assembly
                 assemblyLocation = nso.Kernel.GetObjectTypeDescriptorInstance(GetParentIEDNso(nso).PCMObjectType.Name).GetType().Assembly.Location;
-                DirectoryInfo fFI = Directory.GetParent(assemblyLocation).Parent;
-                if (fFI != null)
-                    if (fFI.Parent != null) 
-                        assemblyLocation = fFI.Parent.FullName;
+                DirectoryInfo frameDirectory = Directory.GetParent(assemblyLocation).Parent;
+                if (frameDirectory != null)
+                    if (frameDirectory.Parent != null) 
+                        assemblyLocation = frameDirectory.Parent.FullName;
 
                 // Gets the location of application design directory.
                 locationPath = System.IO.Path.Combine(assemblyLocation, ApplicationDesignsPath);
@@ -850,10 +847,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectType
                 // above the assembly folder.
                 if (locationPath != null && String.Compare(Directory.GetParent(locationPath).Name, "PCMFrame", StringComparison.InvariantCultureIgnoreCase) == 0)
                 {
-                    DirectoryInfo fFI = Directory.GetParent(locationPath).Parent;
+                    DirectoryInfo conPackRoot = Directory.GetParent(locationPath).Parent;
                     // Gets the location of application design directory.
-                    if (fFI != null)
-                        locationPath = fFI.FullName;
+                    if (conPackRoot != null)
+                        locationPath = conPackRoot.FullName;
                 }
                 
             }
@@ -1124,7 +1121,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectType
             IPCMNavigatorStructure navigatorStructure = null;
             string tigerConfEx = "TIGER_CONFEX";
             string wizPropConfType = "ConfType";
-            string temp = String.Empty;
+            string confType = String.Empty;
 
             // When the IED has no TIGER_CONFEX table, activeWizNso is cleared. When the table
             // exists but lacks ConfType, activeWizNso is left set.
@@ -1132,15 +1129,15 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectType
             {
                 if (activeWizNso.Dso.HasProperty(wizPropConfType, tigerConfEx))
                 {
-                    temp = activeWizNso.Dso.GetPropertyValue(wizPropConfType, tigerConfEx).ToString();
+                    confType = activeWizNso.Dso.GetPropertyValue(wizPropConfType, tigerConfEx).ToString();
 
-                    if (!(String.IsNullOrEmpty(temp)))
+                    if (!(String.IsNullOrEmpty(confType)))
                     {
                         #region This can be here now, since the actions are enabled only if kernel.DebugModeEnabled == false;
                         
                         // RE615
                         // Selections where "Example" is selected should be deleted, others NOT.
-                        if (temp.Equals("Example"))
+                        if (confType.Equals("Example"))
                         {
                             try
                             {
@@ -1262,10 +1259,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectType
         // windows, whose closed handlers then dispose them.
         private void pds_CloseProjectPostEvent(object sender, DRAVEVIO.PCM.Data.Events.ProjectClosedPostEventArgs e)
         {
-            var cdSt = kernel.GetServiceTool("ConfigurationDataServer") as IPCMConfigurationDataServer;
-            if (cdSt != null)
+            var cds = kernel.GetServiceTool("ConfigurationDataServer") as IPCMConfigurationDataServer;
+            if (cds != null)
             {
-                cdSt.CDSResyncControlsEvent -= Tiger_CDSResyncControlsEvent;
+                cds.CDSResyncControlsEvent -= Tiger_CDSResyncControlsEvent;
             }
 
             var pads = kernel.GetServiceTool("ParameterDataServer") as IParameterDataServer;
@@ -1292,10 +1289,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectType
         // pds_CloseProjectPostEvent removes the same handlers.
         private void pds_OpenProjectPostEvent(DRAVEVIO.PCM.Data.Events.ProjectOpenedPostEventArgs e)
         {
-            var cdSt = kernel.GetServiceTool("ConfigurationDataServer") as IPCMConfigurationDataServer;
-            if (cdSt != null)
+            var cds = kernel.GetServiceTool("ConfigurationDataServer") as IPCMConfigurationDataServer;
+            if (cds != null)
             {
-                cdSt.CDSResyncControlsEvent += Tiger_CDSResyncControlsEvent;
+                cds.CDSResyncControlsEvent += Tiger_CDSResyncControlsEvent;
             }
 
             var pads = kernel.GetServiceTool("ParameterDataServer") as IParameterDataServer;
@@ -1529,33 +1526,33 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectType
                 var actNs = e.Nso.Kernel.Navigator.GetStructure(DataStructureType.STATION);
                 var rootNso = actNs.GetRoot();
                 
-                IPCMNavigatorStructureObject firstIedGroupNso;
+                IPCMNavigatorStructureObject computerNodeNso;
                 // The first child of the station root is reused; the computer node, OPC server and
                 // IEC 61850 subnetwork are created when missing. The IED is then inserted under
                 // the subnetwork.
                 if (rootNso.GetAllNodesOnObject() != null && rootNso.GetAllNodesOnObject().Length > 0)
                 {
-                    firstIedGroupNso = rootNso.GetAllNodesOnObject()[0];
+                    computerNodeNso = rootNso.GetAllNodesOnObject()[0];
                 }
                 else
                 {
-                    firstIedGroupNso = actNs.CreateObject(rootNso, "PCM Computer Node");
+                    computerNodeNso = actNs.CreateObject(rootNso, "PCM Computer Node");
                 }
 
-                IPCMNavigatorStructureObject secondIedGroupNso;
-                if (firstIedGroupNso.GetAllNodesOnObject() != null && firstIedGroupNso.GetAllNodesOnObject().Length > 0)
+                IPCMNavigatorStructureObject opcServerNso;
+                if (computerNodeNso.GetAllNodesOnObject() != null && computerNodeNso.GetAllNodesOnObject().Length > 0)
                 {
-                    secondIedGroupNso = firstIedGroupNso.GetAllNodesOnObject()[0];
+                    opcServerNso = computerNodeNso.GetAllNodesOnObject()[0];
                 }
                 else
                 {
-                    secondIedGroupNso = actNs.CreateObject(firstIedGroupNso, "IEC61850 OPC Server");
+                    opcServerNso = actNs.CreateObject(computerNodeNso, "IEC61850 OPC Server");
                 }
 
                 IPCMNavigatorStructureObject iec61850subNw = null;
-                if (secondIedGroupNso.GetAllNodesOnObject() != null && secondIedGroupNso.GetAllNodesOnObject().Length > 0)
+                if (opcServerNso.GetAllNodesOnObject() != null && opcServerNso.GetAllNodesOnObject().Length > 0)
                 {
-                    foreach (IPCMNavigatorStructureObject t in secondIedGroupNso.GetAllNodesOnObject())
+                    foreach (IPCMNavigatorStructureObject t in opcServerNso.GetAllNodesOnObject())
                     {
                         if (t.Dso.DataStructureObjectType == DataStructureObjectType.IED61850SUBNETWORK)
                         {
@@ -1565,12 +1562,12 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectType
                     }
                     if (iec61850subNw == null)
                     {
-                        iec61850subNw = actNs.CreateObject(secondIedGroupNso, "IEC61850 Subnetwork");
+                        iec61850subNw = actNs.CreateObject(opcServerNso, "IEC61850 Subnetwork");
                     }
                 }
                 else
                 {
-                    iec61850subNw = actNs.CreateObject(secondIedGroupNso, "IEC61850 Subnetwork");
+                    iec61850subNw = actNs.CreateObject(opcServerNso, "IEC61850 Subnetwork");
                 }
                 actNs.InsertObject(e.Nso, iec61850subNw);
 
@@ -1620,12 +1617,12 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectType
         }
 
 
-        private void gde_debugger_Click(object sender, PCMVerbEventArgs e)
+        private void gdeReadTest_Click(object sender, PCMVerbEventArgs e)
         {
 
-            List<string> l_sttnv = new List<string>();
+            List<string> satelliteSldFiles = new List<string>();
 
-            CommunicationHelper communucationHelper = new CommunicationHelper(e.Nso);
+            CommunicationHelper communicationHelper = new CommunicationHelper(e.Nso);
             
             try
             {
@@ -1661,11 +1658,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectType
 
                 // Satellite SLD files are read only when the device answers over IEC 61850;
                 // otherwise an empty list is passed on.
-                bool deviceOnline = communucationHelper.IsDeviceOnline(e.Nso, CommunicationHelper.CommunicationProtocol.IEC61850) == true;
+                bool deviceOnline = communicationHelper.IsDeviceOnline(e.Nso, CommunicationHelper.CommunicationProtocol.IEC61850) == true;
                 if (deviceOnline)
-                    l_sttnv = cpu.ReadSatelliteSldFiles(e.Nso, ref communucationHelper, "ADMINISTRATOR", "PASSWORD_PLACEHOLDER");
+                    satelliteSldFiles = cpu.ReadSatelliteSldFiles(e.Nso, ref communicationHelper, "ADMINISTRATOR", "PASSWORD_PLACEHOLDER");
 
-                cpu.ReadDisplayConfigurationFromFile(e.Nso, iedCachedInstance.LHMIDisplay, iedCachedInstance, sldPath, false, l_sttnv);
+                cpu.ReadDisplayConfigurationFromFile(e.Nso, iedCachedInstance.LHMIDisplay, iedCachedInstance, sldPath, false, satelliteSldFiles);
 			}
             catch (Exception exp)
             {
@@ -1674,7 +1671,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectType
         }
 
 
-        private void gde_debugger2_Click(object sender, PCMVerbEventArgs e)
+        private void gdeWriteTest_Click(object sender, PCMVerbEventArgs e)
         {
             try
             {
@@ -1711,22 +1708,22 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectType
                                                                                        OrderNumber.Get());
                 // The layout file path is the description folder, then the IED's ConnPack version
                 // folder, then the layout file named for the order code.
-                string r_path = Path.Combine(Path.Combine(ConPackUtilities.ConPackUtilities.GetDescriptionFileDirectory(e.Nso),ConPackUtilities.ConPackUtilities.GetOrderCodeVersionInfo(e.Nso).ConPack_Version), optionSetConfiguration.LayoutFile);
+                string layoutPath = Path.Combine(Path.Combine(ConPackUtilities.ConPackUtilities.GetDescriptionFileDirectory(e.Nso),ConPackUtilities.ConPackUtilities.GetOrderCodeVersionInfo(e.Nso).ConPack_Version), optionSetConfiguration.LayoutFile);
                 var of = new OpenFileDialog()
                             {
                                 Title = "Load ACT layout file",
-                                InitialDirectory = Path.GetDirectoryName(r_path)
+                                InitialDirectory = Path.GetDirectoryName(layoutPath)
                             };
 
-                if (File.Exists(r_path))
-                    of.FileName = r_path;
+                if (File.Exists(layoutPath))
+                    of.FileName = layoutPath;
                 else
                     of.FilterIndex = 0;
                 
                 if (of.ShowDialog() == DialogResult.OK)
                 {
-                    ACTLayoutReader actInit = new ACTLayoutReader(e.Nso);
-                    actInit.ReadACTLayout(of.FileName);
+                    ACTLayoutReader layoutReader = new ACTLayoutReader(e.Nso);
+                    layoutReader.ReadACTLayout(of.FileName);
                 }
             }
             catch (Exception exp)
@@ -1753,22 +1750,22 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectType
 
                 // The save target is the loaded layout path with "_saved.xml" appended, so the
                 // original layout file is not overwritten by default.
-                string r_path = Path.Combine(Path.Combine(ConPackUtilities.ConPackUtilities.GetDescriptionFileDirectory(e.Nso), ConPackUtilities.ConPackUtilities.GetOrderCodeVersionInfo(e.Nso).ConPack_Version), optionSetConfiguration.LayoutFile) + "_saved.xml";
+                string layoutPath = Path.Combine(Path.Combine(ConPackUtilities.ConPackUtilities.GetDescriptionFileDirectory(e.Nso), ConPackUtilities.ConPackUtilities.GetOrderCodeVersionInfo(e.Nso).ConPack_Version), optionSetConfiguration.LayoutFile) + "_saved.xml";
                 var sf = new SaveFileDialog()
                          {
                              Title = "Save ACT layout file",
-                             InitialDirectory = Path.GetDirectoryName(r_path)
+                             InitialDirectory = Path.GetDirectoryName(layoutPath)
                          };
 
-                if (File.Exists(r_path))
-                    sf.FileName = r_path;
+                if (File.Exists(layoutPath))
+                    sf.FileName = layoutPath;
                 else
                     sf.FilterIndex = 0;
                 
                 if (sf.ShowDialog() == DialogResult.OK)
                 {
-                    ACTLayoutWriter actInit = new ACTLayoutWriter(e.Nso);
-                    actInit.WriteACTLayout(sf.FileName);
+                    ACTLayoutWriter layoutWriter = new ACTLayoutWriter(e.Nso);
+                    layoutWriter.WriteACTLayout(sf.FileName);
                 }
             }
             catch (Exception exp)
@@ -2580,20 +2577,20 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectType
             resourceDirectory = Path.Combine(Path.Combine(Path.Combine(connPackRoot, resourceDirectory), ConPackUtilities.ConPackUtilities.GetLanguage(nso)), ConPackUtilities.ConPackUtilities.GetStandard(nso));
 
             #region Read Registry if AR Helper is installed someplace else
-            RegistryKey rk = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\DRAVEVIO\Products\Connpack Documentation\REU615\5.1.2");
-            if (rk == null)
+            RegistryKey documentationKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\DRAVEVIO\Products\Connpack Documentation\REU615\5.1.2");
+            if (documentationKey == null)
             {
-                rk = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Wow6432Node\DRAVEVIO\Products\Connpack Documentation\REU615\5.1.2");
+                documentationKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Wow6432Node\DRAVEVIO\Products\Connpack Documentation\REU615\5.1.2");
             }
 
-            var reg = rk != null ? (string)rk.GetValue("DocumentPath") : null;
-            if (rk != null)
-                rk.Close();
+            var documentPath = documentationKey != null ? (string)documentationKey.GetValue("DocumentPath") : null;
+            if (documentationKey != null)
+                documentationKey.Close();
             // A DocumentPath registry value that points to an existing folder overrides the
             // localised folder with its English IEC documents.
-            if (reg != null && Directory.Exists(reg))
+            if (documentPath != null && Directory.Exists(documentPath))
             {
-                resourceDirectory = Path.Combine(Path.Combine(Path.Combine(reg, "Documents"), "EN"), "IEC");
+                resourceDirectory = Path.Combine(Path.Combine(Path.Combine(documentPath, "Documents"), "EN"), "IEC");
             }
             #endregion 
             
@@ -2994,13 +2991,13 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectType
                     new PCMToolMessage(ResourceMngr.GetString("invalidResourceFile") + error.Message, Category.Info);
                     return name;
                 }
-                string iegName;
+                string localizedName;
                 try
                 {
                     // An empty or missing resource returns the key itself, so callers always get a
                     // string.
-                    if (!String.IsNullOrEmpty(iegName = rm.GetString(name)))
-                        return iegName;
+                    if (!String.IsNullOrEmpty(localizedName = rm.GetString(name)))
+                        return localizedName;
                 }
                 catch
                 {
@@ -3168,8 +3165,6 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectType
 
         #region IPCMObjectTypeIdentification Members
 
-        // Keys are compared as lower-case strings, so Guid formatting differences cannot make the
-        // current IED look like another one.
         private static readonly IPropertyDescriptor Descriptors = ProductPropertyDescriptorLoader.GetPropertyDescriptor();
 
         /// <summary>

@@ -23,7 +23,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger
         /// </summary>
         private ResourceManager _applicationResources;
         private string _applicationResourceDir;
-        private Terminology? _currentTerminoly;
+        private Terminology? _currentTerminology;
         private string _currentIedVersion;
         private IIEDConfigurationLocalization _localizer;
         private bool _disposed;
@@ -127,7 +127,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger
             if (cultureInfo == null)
                 return;
 
-            _currentTerminoly = cultureInfo.Terminology;
+            _currentTerminology = cultureInfo.Terminology;
         }
 
         private void InitializeResourcesManagerDirectory(IPCMNavigatorStructureObject nso)
@@ -247,7 +247,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger
 
             // A null culture alone does not force a reload, but any difference in version does,
             // including a null against a loaded value.
-            return (currentCulture != null && (_currentTerminoly != currentCulture.Terminology)) || (currentIedVersion != _currentIedVersion);
+            return (currentCulture != null && (_currentTerminology != currentCulture.Terminology)) || (currentIedVersion != _currentIedVersion);
         }
 
         /// <summary>

@@ -243,15 +243,14 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CDSTypedataFixes
             var xDoc = XDocument.Load(adFile);
 
             var badRef = xDoc.Descendants(commonNamespace + "Parameter").Any(paramElem => paramElem.Attribute("guid").Value.Equals(badGuid, StringComparison.InvariantCultureIgnoreCase));
-            // Holds true when loading failed, despite its name; a failed load also counts as bad
-            // data.
-            var isLoaded = !TryTypeDataLoading(iedNso, true);
-            if (!isLoaded)
+            // A failed load also counts as bad data.
+            var loadFailed = !TryTypeDataLoading(iedNso, true);
+            if (!loadFailed)
             {
                 // This second reload only runs after the first one succeeded.
                 TryTypeDataLoading(iedNso, true);
             }
-            return badRef || isLoaded;
+            return badRef || loadFailed;
         }
 
         private static bool TryTypeDataLoading(IPCMNavigatorStructureObject iedNso, bool isReload = false)
@@ -373,7 +372,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CDSTypedataFixes
 
             parameterDataServer = iedNso.Kernel.GetServiceTool("ParameterDataServer") as IParameterDataServer;
 
-            var newFuncInst = iedNso.Descendants().FirstOrDefault(nso => nso.GuidValue.Equals((goodFunctionInstance).ObjectId));
+            var newFuncInst = iedNso.Descendants().FirstOrDefault(nso => nso.GuidValue.Equals(goodFunctionInstance.ObjectId));
 
             if (newFuncInst == null || oldEditedParams == null)
             {
@@ -421,13 +420,13 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CDSTypedataFixes
             {
                 try
                 {
-                    XNamespace commonNamespace = "tACT.dravevio.com";
+                    XNamespace actNamespace = "tACT.dravevio.com";
                     var xDoc = XDocument.Load(typeDataFilePath);
                     if (xDoc.Root != null)
                     {
                         // Every OUT element whose guid equals HzAdpFail is removed; the comparison
                         // is case-sensitive.
-                        xDoc.Root.Descendants(commonNamespace + "OUT")
+                        xDoc.Root.Descendants(actNamespace + "OUT")
                             .Where(
                                 e =>
                                             {
@@ -463,18 +462,18 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CDSTypedataFixes
             var missing = Enum.GetName(typeof(Is), Is.Missing);
             var unknown = Enum.GetName(typeof(Is), Is.Unknown);
 
-            object helperString = unknown;
+            object signalState = unknown;
             // The result is cached in a device property, so the application is searched only once
             // per device.
-            if (!iedNso.TryGetPropertyValue("LD0.LDEV1.HzAdpFail.stVal", "TIGER_CONF", ref helperString))
+            if (!iedNso.TryGetPropertyValue("LD0.LDEV1.HzAdpFail.stVal", "TIGER_CONF", ref signalState))
             {
                 // Stored as Unknown before the search so a partial failure still leaves a value.
                 iedNso.SetPropertyValue("LD0.LDEV1.HzAdpFail.stVal", "TIGER_CONF", typeof(string), unknown);
                 try
                 {
-                    helperString = Enum.GetName(typeof(Is), FindBadSignalInApplication(iedNso));
-                    iedNso.SetPropertyValue("LD0.LDEV1.HzAdpFail.stVal", "TIGER_CONF", typeof(string), helperString);
-                    if ((string)helperString == missing)
+                    signalState = Enum.GetName(typeof(Is), FindBadSignalInApplication(iedNso));
+                    iedNso.SetPropertyValue("LD0.LDEV1.HzAdpFail.stVal", "TIGER_CONF", typeof(string), signalState);
+                    if ((string)signalState == missing)
                     {
                         isReload = true;
                     }
@@ -487,11 +486,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CDSTypedataFixes
                     {
                         iedNso.Dso.DeletePropertySpec("LD0.LDEV1.HzAdpFail.stVal", "TIGER_CONF");
                     }
-                    helperString = unknown;
+                    signalState = unknown;
                 }
             }
 
-            return (string)helperString == missing;
+            return (string)signalState == missing;
         }
 
         private static Is FindBadSignalInApplication(IPCMNavigatorStructureObject iedNso)
